@@ -1,0 +1,29 @@
+namespace TalbeNia.Shared
+{
+    /// <summary>
+    /// 실행 상태 인디케이터의 색상
+    /// </summary>
+    public enum CommunicationStatusColor
+    {
+        /// <summary>
+        /// 닫힘
+        /// </summary>
+        Mark_Red,
+        /// <summary>
+        /// 통신중
+        /// </summary>
+        Mark_Green,
+        /// <summary>
+        /// 연결됨
+        /// </summary>
+        Mark_Blue,
+        /// <summary>
+        /// 통신 준비
+        /// </summary>
+        Mark_Yellow,
+        /// <summary>
+        /// 사용 안함
+        /// </summary>
+        Mark_Gray
+    }
+}

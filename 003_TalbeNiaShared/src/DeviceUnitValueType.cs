@@ -1,0 +1,13 @@
+namespace TalbeNia.Shared
+{
+    /// <summary>
+    /// Counters tracked per device unit.
+    /// </summary>
+    public enum DeviceUnitValueType
+    {
+        ComSendNum,
+        ComRcvNum,
+        OutdoorNum,
+        IndoorNum
+    }
+}
