@@ -610,7 +610,7 @@ namespace TalbeNia.Communicator
                         {
                             if (_isEncrypt)
                             {
-                                testValue = CryptoAES.Decrypt(logSplit[2], "<decryption-key>");
+                                testValue = CryptoAES.Decrypt(logSplit[2], "<encryption-key>");
                             }
                             else
                             {

@@ -125,9 +125,7 @@ namespace TalbeNia.Communicator
 
             // Schema and setting about rule scipt
             XmlSchemaSet schema = new XmlSchemaSet();
-            // The path appends ".\\Projects" straight onto StartupPath, with no separator before
-            // the dot.
-            schema.Add("urn:AirKitRuleSchema", Application.StartupPath + ".\\Projects\\RuleScript\\AirKitRuleSchema.xsd");
+            schema.Add("urn:AirKitRuleSchema", Application.StartupPath + "\\.\\Projects\\RuleScript\\AirKitRuleSchema.xsd");
 
             XmlReaderSettings settings = new XmlReaderSettings();
             settings.ValidationType = ValidationType.Schema;

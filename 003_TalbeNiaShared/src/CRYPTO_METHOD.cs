@@ -8,6 +8,7 @@ namespace TalbeNia.Shared
         PC_ENCRYPT,
         PC_DECRYPT,
         SERVER_ENCRYPT,
-        SERVER_DECRYPT
+        SERVER_DECRYPT,
+        REVERSE_VOLUME
     }
 }

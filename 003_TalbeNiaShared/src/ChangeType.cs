@@ -23,6 +23,12 @@ namespace TalbeNia.Shared
         /// <summary>
         /// The collection is cleared, all items are disposed.
         /// </summary>
-        Cleared
+        Cleared,
+
+        /// <summary>
+        /// Names the callers use for Added and Removed.
+        /// </summary>
+        Adding = Added,
+        Removing = Removed
     }
 }

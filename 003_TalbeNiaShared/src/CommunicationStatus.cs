@@ -11,6 +11,21 @@ namespace TalbeNia.Shared
         Start = 3,
         Stop = 4,
         Pause = 5,
-        IndoorOptionWriting = 6
+        IndoorOptionWriting = 6,
+        Replay = 7,
+        Waiting = 8,
+        NotSupportProtocol = 9,
+        NAK = 10,
+
+        /// <summary>
+        /// Names the callers use for the members above: a replay file running is Start.
+        /// </summary>
+        Undefined = NotDefine,
+        Connect = Connected,
+        Disconnected = Disconnect,
+        Closed = Disconnect,
+        Communicating = Start,
+        Open = Start,
+        OnLine = IndoorOptionWriting
     }
 }

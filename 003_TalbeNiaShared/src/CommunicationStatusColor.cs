@@ -24,6 +24,18 @@ namespace TalbeNia.Shared
         /// <summary>
         /// 사용 안함
         /// </summary>
-        Mark_Gray
+        Mark_Gray,
+        /// <summary>
+        /// 한 번 깜박임: 패킷 수신
+        /// </summary>
+        Update = Mark_Green,
+        /// <summary>
+        /// 켜짐: 연결 또는 재생 중
+        /// </summary>
+        Normal,
+        /// <summary>
+        /// 깜박임: 연결 안 됨
+        /// </summary>
+        Shuffle
     }
 }

@@ -8,6 +8,11 @@ namespace TalbeNia.Shared
         NUMERIC = 1,
         BOOL = 2,
         LIST = 3,
-        MASK = 4
+        MASK = 4,
+
+        NORMAL_TYPE = NUMERIC,
+        BOOL_TYPE = BOOL,
+        LIST_TYPE = LIST,
+        MASK_TYPE = MASK
     }
 }

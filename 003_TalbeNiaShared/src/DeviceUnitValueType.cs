@@ -8,6 +8,11 @@ namespace TalbeNia.Shared
         ComSendNum,
         ComRcvNum,
         OutdoorNum,
-        IndoorNum
+        IndoorNum,
+
+        CommunicationSent = ComSendNum,
+        CommunicationReceived = ComRcvNum,
+        DeviceTopNum = OutdoorNum,
+        DeviceBottomNum = IndoorNum
     }
 }

@@ -1,19 +1,12 @@
 using System;
 using System.Data;
 
-using Google.GData.Client;
-using Google.GData.Spreadsheets;
-using Google.GData.Extensions;
-
 using System.Windows.Forms;
 using System.Drawing;
-using CobraProtocol;
-using TalbeNia.Service;
 
 using Infragistics.Win.UltraWinToolTip;
 using Infragistics.Win;
 using Infragistics.Win.UltraWinDataSource;
-using RTDataRow = TalbeNia.Service.RTDataRow;
 namespace TalbeNia.Shared
 {
     public class GadgetEntity

@@ -9,5 +9,7 @@ namespace TalbeNia.Shared
         Product = 1,
         Installation = 2,
         Cycle = 3,
+        Inverter = Product,
+        Heater = Installation,
     }
 }

@@ -5,6 +5,8 @@ namespace TalbeNia.Shared
     /// </summary>
     public enum Measure
     {
-        None, Celsius, Fahrenheit
+        None, Celsius, Fahrenheit,
+        Temperature_Celsius = Celsius,
+        Temperature_Fahrenheit = Fahrenheit
     }
 }

@@ -12,6 +12,11 @@ namespace TalbeNia.Shared
         /// <summary>
         /// 고장 이력 데이터
         /// </summary>
-        ErrorHistoryPacket
+        ErrorHistoryPacket,
+
+        General = GeneralPacket,
+        MonitoringView = GeneralPacket,
+        ErrorHistory = ErrorHistoryPacket,
+        DebugError = ErrorHistoryPacket
     }
 }

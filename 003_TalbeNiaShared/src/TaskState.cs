@@ -11,6 +11,13 @@ namespace TalbeNia.Shared
         FailRetrying,
         WritingFinished,
         WritingFailed,
-        DisplayOptionCode
+        DisplayOptionCode,
+        Read_Finished,
+        Read_Failed,
+
+        Wait_Read = OnReading,
+        Wait_Write = OnWriting,
+        Write_Finished = WritingFinished,
+        Write_Failed = WritingFailed
     }
 }

@@ -7,6 +7,21 @@ namespace TalbeNia.Shared
     {
         None,
         General,
-        Advanced
+        Advanced,
+
+        /// <summary>
+        /// The unlicensed user.
+        /// </summary>
+        Guest = None,
+        TRY_USER = None,
+        /// <summary>
+        /// The licensed user.
+        /// </summary>
+        USER = General,
+        /// <summary>
+        /// The service user, unlocked in the About box.
+        /// </summary>
+        Service = Advanced,
+        ServiceCenter = Advanced
     }
 }

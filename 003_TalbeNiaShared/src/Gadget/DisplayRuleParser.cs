@@ -66,7 +66,7 @@ namespace TalbeNia.Shared.Gadget
             XmlSchemaSet sc = new XmlSchemaSet();
             // The schema is resolved from the application folder, so the parse fails to start if
             // that file is missing.
-            sc.Add("urn:AirKitRuleSchema", Application.StartupPath + @".\Projects\RuleScript\AirKitRuleSchema.xsd");
+            sc.Add("urn:AirKitRuleSchema", Application.StartupPath + @"\.\Projects\RuleScript\AirKitRuleSchema.xsd");
             XmlReaderSettings settings = new XmlReaderSettings();
             settings.ValidationType = ValidationType.Schema;
             settings.Schemas = sc;

@@ -1,0 +1,65 @@
+using System.Collections.Generic;
+using System.Linq;
+using TalbeNia.Shared;
+using TalbeNia.Shared.Gadget;
+using Xunit;
+
+namespace TalbeNia.Tests
+{
+    public class GadgetTests
+    {
+        private static DataEntity Entity(int sender, string id, object data)
+        {
+            DataEntity entity = new DataEntity();
+            entity.SenderAddress = sender;
+            entity.ID = id;
+            entity.Data = data;
+            return entity;
+        }
+
+        [Fact]
+        public void DisplayRuleParsesIntoFramesAndGadgetsWhoseEntitiesTakeValues()
+        {
+            List<GadgetFrame> frames = new List<GadgetFrame>();
+            List<GadgetBase> gadgets = new List<GadgetBase>();
+            DisplayRuleParser parser = new DisplayRuleParser();
+            parser.GadgetFrameCreated += (s, e) => frames.Add(e.Content);
+            parser.GadgetCreated += (s, e) => gadgets.Add(e.Content);
+
+            Assert.True(parser.Parse(TestData.DisplayPath));
+
+            Assert.Equal(new[] { "IndoorFrame", "OutdoorFrame", "SystemFrame" }, frames.Select(f => f.ID));
+            Assert.Equal("Indoor units", frames[0].Title);
+            Assert.Equal(760, frames[0].Width);
+            ColumnTableGadget indoor = (ColumnTableGadget)gadgets[0];
+            ColumnTableGadget outdoor = (ColumnTableGadget)gadgets[1];
+            PairTableGadget details = (PairTableGadget)gadgets[2];
+            ImageGadget summary = (ImageGadget)gadgets[3];
+            Assert.Same(frames[1], details.ParentFrame);
+
+            // A unit gets a row only in the table whose address range holds it.
+            indoor.AddDeviceRow(new DeviceUnit(5, 0, "IndoorUnit"));
+            outdoor.AddDeviceRow(new DeviceUnit(5, 0, "IndoorUnit"));
+            outdoor.AddDeviceRow(new DeviceUnit(201, 200, "OutdoorUnit"));
+            Assert.Equal(1, indoor.DataSource.Rows.Count);
+            Assert.Equal("05", indoor.DataSource.Rows[0][0]);
+            Assert.Equal("01", outdoor.DataSource.Rows[0][0]);
+
+            indoor.UpdateDataEntity(Entity(5, "CK0003", 24.0));
+            indoor.UpdateDataEntity(Entity(6, "CK0003", 18.0));
+            indoor.UpdateDataEntity(Entity(5, "#COMM_SND_5", 3.0));
+            Assert.Equal("24℃", indoor.DataSource.Rows[0][3].ToString());
+            Assert.Equal("3", indoor.DataSource.Rows[0][10].ToString());
+
+            details.UpdateDataEntity(Entity(200, "OHGV", (short)1));
+            Assert.Equal("True", details.DataSource.Rows[4][1].ToString());
+
+            bool redrawn = false;
+            FactorInfo count = summary.FactorInfos.Cast<FactorInfo>().Single(f => f.ProtocolID == "#IndoorUnit");
+            count.PropertyChanged += (s, e) => redrawn = true;
+            summary.UpdateDataEntity(Entity(5, "#IndoorUnit", 2.0));
+            Assert.Equal("2", count.Value.ToString());
+            Assert.True(redrawn);
+        }
+    }
+}
