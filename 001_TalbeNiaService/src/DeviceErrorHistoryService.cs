@@ -117,7 +117,7 @@ namespace TalbeNia.Service
         /// </summary>
         private void FillErrorDataRow(Dictionary<string, string> dictionary)
         {
-            string idiom_AutoCheck = Localizer.GetInstance()["Idiom_AutoCheck"];
+            string idiom_AutoCheck = LocalText.GetInstance().GetDomainText("Idiom_AutoCheck");
             for (int i = 0; i < _errorDataTable.Length; i++)
             {
                 DataRow row = _errorDataTable[i].NewRow();

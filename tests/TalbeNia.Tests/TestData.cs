@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using System.Windows.Forms;
+using TalbeNia.Service;
 
 namespace TalbeNia.Tests
 {
@@ -67,6 +68,19 @@ namespace TalbeNia.Tests
                 }
             }
             return path;
+        }
+
+        /// <summary>
+        /// Builds the services once, as the program does at start, and runs the link's events on
+        /// this thread, as the window's message loop does.
+        /// </summary>
+        public static void StartServices()
+        {
+            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+            if (ServiceManager.ConfigService == null)
+            {
+                ServiceManager.Initialize();
+            }
         }
 
         public static bool WaitUntil(Func<bool> condition, int milliseconds = 10000)

@@ -25,13 +25,14 @@ namespace TalbeNia.Shared.Gadget
         public event EventHandler GadgetChanged;
 
         /// <summary>
-        /// The parser stands on the gadget's element; its Name child gives the gadget's title.
+        /// The parser stands on the gadget's element; its Name child gives the gadget's title. A
+        /// gadget built in code has no parser.
         /// </summary>
         protected GadgetBase(DisplayRuleParser parser)
         {
             _parser = parser;
             _valueDictionary = new Dictionary<DisplayKEY, GadgetEntity>();
-            XPathNavigator nameNavigator = parser.SelectSingleNode("ns:Name");
+            XPathNavigator nameNavigator = parser != null ? parser.SelectSingleNode("ns:Name") : null;
             _name = nameNavigator != null ? DisplayRuleParser.GetLocalizedValueFromNameElement(nameNavigator) : string.Empty;
         }
 

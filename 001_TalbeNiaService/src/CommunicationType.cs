@@ -1,0 +1,10 @@
+namespace TalbeNia.Service
+{
+    /// <summary>
+    /// Kinds of link a project can be started over.
+    /// </summary>
+    public enum CommunicationType
+    {
+        SerialPort
+    }
+}
