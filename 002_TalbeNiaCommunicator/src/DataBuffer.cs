@@ -5,7 +5,7 @@ namespace TalbeNia.Communicator
     /// <summary>
     /// Fixed-size byte store that fills from index 0 upward, with no wrap-around.
     /// </summary>
-    class DataBuffer
+    public class DataBuffer
     {
         #region Field
 
@@ -100,6 +100,27 @@ namespace TalbeNia.Communicator
 
             return data;
         }
+        /// <summary>
+        /// The byte written at index.
+        /// </summary>
+        public byte ReadByte(int index)
+        {
+            return _buffer[index];
+        }
+
+        /// <summary>
+        /// True when data holds exactly the bytes stored.
+        /// </summary>
+        public bool Compare(byte[] data)
+        {
+            if (data.Length != UsedLength) return false;
+            for (int i = 0; i < data.Length; i++)
+            {
+                if (data[i] != _buffer[i]) return false;
+            }
+            return true;
+        }
+
         public bool Write(byte data)
         {            
             int writablePosition = _position + 1;

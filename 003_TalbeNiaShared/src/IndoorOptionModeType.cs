@@ -12,6 +12,7 @@ namespace TalbeNia.Shared
         SendCompleteDownload = 4,
         ResponseGeneal = 5,
         ResponseExtend = 6,
-        ResponseCompleteDownload = 7
+        ResponseCompleteDownload = 7,
+        Entry = EnterDownload
     }
 }

@@ -3,7 +3,7 @@ using System.Text;
 
 namespace TalbeNia.Shared
 {
-    public class StringConvert
+    public static class StringConvert
     {
         /// <summary>
         /// 실제 주어진 문자열을 16진수 형식의 Hexa 문자열로 변환함.
@@ -65,7 +65,7 @@ namespace TalbeNia.Shared
             return retVal;
         }
 
-        public static int ExtractValidPortNum(string comName)
+        public static int ExtractValidPortNum(this string comName)
         {
             // Example: "COM12" gives 12. Every digit is kept, so "COM1 (2)" gives 12, and input
             // with no digits throws FormatException.

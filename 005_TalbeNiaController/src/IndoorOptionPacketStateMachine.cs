@@ -1,5 +1,6 @@
 using TalbeNia.Shared;
 using System.Linq;
+using Mode = TalbeNia.Shared.IndoorOptionModeType;
 
 namespace TalbeNia.Controller
 {

@@ -8,6 +8,8 @@ using System.Windows.Forms;
 using TalbeNia.Service;
 using TalbeNia.Shared;
 using TalbeNia.View;
+using Mode = TalbeNia.Shared.IndoorOptionModeType;
+using Operation = TalbeNia.Controller.IndoorOptionOperation;
 
 namespace TalbeNia.Controller
 {

@@ -10,6 +10,7 @@ using System.Windows.Forms;
 using System.Diagnostics;
 using TalbeNia.Service;
 using TalbeNia.Shared;
+using TalbeNia.Communicator;
 using System.IO.Ports;
 using System.IO;
 
