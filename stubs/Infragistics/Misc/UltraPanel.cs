@@ -1,32 +1,16 @@
-// Part of the stand-in for the unavailable commercial WinForms control suite (written from the project's callers).
+// Part of the stand-in for the unavailable commercial control suite (written from the project's callers).
 using System.Windows.Forms;
 
 namespace Infragistics.Win.Misc
 {
-    /// <summary>
-    /// A scrolling panel whose children go into ClientArea. ClientArea fills the panel and never gets
-    /// smaller than AutoScrollMinSize, so a smaller panel scrolls instead of squeezing its content.
-    /// </summary>
+    /// <summary>Content goes into ClientArea, which fills the panel but scrolls below AutoScrollMinSize.</summary>
     public class UltraPanel : ScrollableControl
     {
-        private readonly Panel _clientArea;
-
-        /// <summary>
-        /// Creates the panel with its client area.
-        /// </summary>
         public UltraPanel()
         {
-            _clientArea = new Panel();
-            _clientArea.Dock = DockStyle.Fill;
-            Controls.Add(_clientArea);
+            Controls.Add(ClientArea);
         }
 
-        /// <summary>
-        /// The panel that holds the content: add controls to ClientArea.Controls.
-        /// </summary>
-        public Panel ClientArea
-        {
-            get { return _clientArea; }
-        }
+        public Panel ClientArea { get; } = new Panel { Dock = DockStyle.Fill };
     }
 }

@@ -1,169 +1,232 @@
-// Part of the stand-in for the unavailable commercial WinForms control suite (written from the project's callers).
+// Part of the stand-in for the unavailable commercial control suite (written from the project's callers).
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Globalization;
+using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
-using System.Xml;
+using System.Xml.Linq;
 
 namespace Infragistics.Win.UltraWinDock
 {
     /// <summary>
-    /// Docks captioned panes on the sides of a host control, each with a splitter to resize it, and
-    /// saves or restores their layout (side, size and order of each pane key) as XML.
+    /// Docks captioned panes on the sides of HostControl, each with a splitter to resize it, and saves
+    /// or restores their layout (side, size and order of each pane key) as XML.
     /// </summary>
     public class UltraDockManager : Component
     {
-        #region Fields
         private readonly List<DockableControlPane> _panes = new List<DockableControlPane>();
-        private readonly DockableControlPanesCollection _controlPanes;
-        private Control _hostControl;
-        #endregion
 
-        /// <summary>
-        /// Creates the manager and adds it to a components container.
-        /// </summary>
         public UltraDockManager(IContainer container)
         {
-            _controlPanes = new DockableControlPanesCollection(_panes);
-            if (container != null)
-            {
-                container.Add(this);
-            }
+            ControlPanes = new DockableControlPanesCollection(_panes);
+            container?.Add(this);
         }
 
-        #region Properties
-        /// <summary>
-        /// The control (the form) the panes are docked in. Set it before docking panes.
-        /// </summary>
-        public Control HostControl
-        {
-            get { return _hostControl; }
-            set { _hostControl = value; }
-        }
+        /// <summary>The control (the form) the panes dock in; set it before docking.</summary>
+        public Control HostControl { get; set; }
 
-        /// <summary>
-        /// The docked panes, found by key.
-        /// </summary>
-        public DockableControlPanesCollection ControlPanes
-        {
-            get { return _controlPanes; }
-        }
-        #endregion
+        public DockableControlPanesCollection ControlPanes { get; }
 
-        #region Methods
-        /// <summary>
-        /// Shows a pane docked on one side of the host, inside the panes already on that side. A pane
-        /// already docked moves there. Its key must be unique.
-        /// </summary>
+        /// <summary>Shows a pane on a side of the host, inside the panes already there (a docked pane moves).</summary>
         public void DockControlPane(DockableControlPane pane, DockedLocation location)
         {
-            if (pane == null)
-            {
-                throw new ArgumentNullException("pane");
-            }
-            if (_hostControl == null)
-            {
-                throw new InvalidOperationException("Set HostControl before docking panes.");
-            }
-            DockableControlPane existing = _controlPanes[pane.Key];
-            if (existing != null && existing != pane)
-            {
-                throw new ArgumentException("A pane with the key '" + pane.Key + "' is already docked.", "pane");
-            }
             pane.Detach(true);
             _panes.Remove(pane);
-            _panes.Add(pane);
             pane.Location = location;
-            _hostControl.SuspendLayout();
-            pane.AttachTo(_hostControl);
-            _hostControl.ResumeLayout(true);
+            Attach(new[] { pane });
         }
 
-        /// <summary>
-        /// Takes every pane out of the host. The panes' controls are not disposed.
-        /// </summary>
+        /// <summary>Takes every pane out of the host; their controls are not disposed.</summary>
         public void RemoveAllPanes()
         {
-            foreach (DockableControlPane pane in _panes)
-            {
-                pane.Detach(false);
-            }
+            _panes.ForEach(pane => pane.Detach(false));
             _panes.Clear();
         }
 
-        /// <summary>
-        /// Writes, for each pane, its key, side, size and order.
-        /// </summary>
         public void SaveAsXml(string path)
         {
-            XmlWriterSettings settings = new XmlWriterSettings();
-            settings.Indent = true;
-            using (XmlWriter writer = XmlWriter.Create(path, settings))
+            new XElement("DockLayout", _panes.Select((pane, order) => new XElement("Pane",
+                new XAttribute("Key", pane.Key), new XAttribute("Location", pane.Location),
+                new XAttribute("Size", pane.Size), new XAttribute("Order", order)))).Save(path);
+        }
+
+        /// <summary>Applies a SaveAsXml layout to the panes present; unknown keys are ignored, unnamed panes go last.</summary>
+        public void LoadFromXml(string path)
+        {
+            Dictionary<DockableControlPane, int> orders = new Dictionary<DockableControlPane, int>();
+            foreach (XElement element in XElement.Load(path).Elements("Pane"))
             {
-                writer.WriteStartElement("DockLayout");
-                for (int order = 0; order < _panes.Count; order++)
+                DockableControlPane pane = ControlPanes[(string)element.Attribute("Key")];
+                if (pane != null)
                 {
-                    writer.WriteStartElement("Pane");
-                    writer.WriteAttributeString("Key", _panes[order].Key);
-                    writer.WriteAttributeString("Location", _panes[order].Location.ToString());
-                    writer.WriteAttributeString("Size", _panes[order].Size.ToString(CultureInfo.InvariantCulture));
-                    writer.WriteAttributeString("Order", order.ToString(CultureInfo.InvariantCulture));
-                    writer.WriteEndElement();
+                    pane.Location = (DockedLocation)Enum.Parse(typeof(DockedLocation), (string)element.Attribute("Location"));
+                    pane.Size = (int)element.Attribute("Size");
+                    orders[pane] = (int)element.Attribute("Order");
                 }
-                writer.WriteEndElement();
+            }
+            List<DockableControlPane> sorted = _panes.OrderBy(pane => orders.TryGetValue(pane, out int order) ? order : int.MaxValue).ToList();
+            sorted.ForEach(pane => pane.Detach(true));
+            _panes.Clear();
+            Attach(sorted);
+        }
+
+        private void Attach(IEnumerable<DockableControlPane> panes)
+        {
+            if (HostControl == null)
+            {
+                throw new InvalidOperationException("Set HostControl first.");
+            }
+            HostControl.SuspendLayout();
+            foreach (DockableControlPane pane in panes)
+            {
+                _panes.Add(pane);
+                pane.AttachTo(HostControl);
+            }
+            HostControl.ResumeLayout(true);
+        }
+    }
+
+    public class DockableControlPanesCollection : IEnumerable<DockableControlPane>
+    {
+        private readonly List<DockableControlPane> _panes;
+
+        internal DockableControlPanesCollection(List<DockableControlPane> panes)
+        {
+            _panes = panes;
+        }
+
+        public DockableControlPane this[string key] => _panes.Find(pane => pane.Key == key);
+
+        public IEnumerator<DockableControlPane> GetEnumerator() => _panes.GetEnumerator();
+
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+
+    public enum DockedLocation { DockedLeft, DockedRight, DockedTop, DockedBottom }
+
+    /// <summary>A captioned pane showing one control, docked by an UltraDockManager.</summary>
+    public class DockableControlPane
+    {
+        private static readonly DockStyle[] Docks = { DockStyle.Left, DockStyle.Right, DockStyle.Top, DockStyle.Bottom };
+        private Control _control;
+        private string _text;
+        private Panel _frame;
+        private Label _caption;
+        private Splitter _splitter;
+        private int _size = 220;
+
+        public DockableControlPane(string key)
+        {
+            Key = key;
+        }
+
+        public string Key { get; }
+
+        public Control Control
+        {
+            get => _control;
+            set
+            {
+                RemoveControl();
+                _control = value;
+                AttachControl();
             }
         }
 
-        /// <summary>
-        /// Applies a layout written by SaveAsXml to the panes present; unknown keys are ignored and
-        /// panes the file does not name keep their order after the named ones.
-        /// </summary>
-        public void LoadFromXml(string path)
+        public string Text
         {
-            if (_hostControl == null)
+            get => _text;
+            set
             {
-                throw new InvalidOperationException("Set HostControl before loading a layout.");
-            }
-            XmlDocument document = new XmlDocument();
-            document.Load(path);
-            Dictionary<DockableControlPane, int> orders = new Dictionary<DockableControlPane, int>();
-            foreach (XmlElement element in document.SelectNodes("/DockLayout/Pane"))
-            {
-                DockableControlPane pane = _controlPanes[element.GetAttribute("Key")];
-                if (pane == null)
+                _text = value;
+                if (_caption != null)
                 {
-                    continue;
+                    _caption.Text = value;
                 }
-                pane.Location = (DockedLocation)Enum.Parse(typeof(DockedLocation), element.GetAttribute("Location"));
-                pane.Size = int.Parse(element.GetAttribute("Size"), CultureInfo.InvariantCulture);
-                orders[pane] = int.Parse(element.GetAttribute("Order"), CultureInfo.InvariantCulture);
             }
-            List<DockableControlPane> sorted = new List<DockableControlPane>(_panes);
-            Dictionary<DockableControlPane, int> current = new Dictionary<DockableControlPane, int>();
-            for (int index = 0; index < sorted.Count; index++)
-            {
-                current[sorted[index]] = index;
-            }
-            sorted.Sort((a, b) =>
-            {
-                long keyA = orders.ContainsKey(a) ? orders[a] : int.MaxValue + (long)current[a];
-                long keyB = orders.ContainsKey(b) ? orders[b] : int.MaxValue + (long)current[b];
-                return keyA.CompareTo(keyB);
-            });
-            _hostControl.SuspendLayout();
-            foreach (DockableControlPane pane in sorted)
-            {
-                pane.Detach(true);
-            }
-            _panes.Clear();
-            foreach (DockableControlPane pane in sorted)
-            {
-                _panes.Add(pane);
-                pane.AttachTo(_hostControl);
-            }
-            _hostControl.ResumeLayout(true);
         }
-        #endregion
+
+        public PaneSettings Settings { get; } = new PaneSettings();
+
+        internal DockedLocation Location { get; set; }
+
+        internal int Size
+        {
+            get => _size;
+            set
+            {
+                _size = value;
+                if (_frame != null)
+                {
+                    _frame.Size = IsVertical ? new Size(value, _frame.Height) : new Size(_frame.Width, value);
+                }
+            }
+        }
+
+        private bool IsVertical => Location == DockedLocation.DockedLeft || Location == DockedLocation.DockedRight;
+
+        internal void AttachTo(Control host)
+        {
+            if (_frame == null)
+            {
+                _frame = new Panel();
+                _caption = new Label { Dock = DockStyle.Top, Height = 18, Text = _text, BackColor = SystemColors.ActiveCaption, ForeColor = SystemColors.ActiveCaptionText };
+                _frame.Controls.Add(_caption);
+                _frame.SizeChanged += delegate { _size = IsVertical ? _frame.Width : _frame.Height; };
+                _splitter = new Splitter();
+                AttachControl();
+            }
+            _frame.Dock = _splitter.Dock = Docks[(int)Location];
+            Size = _size;
+            host.Controls.Add(_frame);
+            host.Controls.Add(_splitter);
+            // Docking runs from the last child to the first: the splitter just before the frame docks
+            // right inside it, and the Fill controls, moved to the front, take what is left.
+            host.Controls.SetChildIndex(_frame, 0);
+            host.Controls.SetChildIndex(_splitter, 0);
+            foreach (Control fill in host.Controls.Cast<Control>().Where(child => child.Dock == DockStyle.Fill).Reverse().ToList())
+            {
+                host.Controls.SetChildIndex(fill, 0);
+            }
+        }
+
+        internal void Detach(bool keepFrame)
+        {
+            _frame?.Parent?.Controls.Remove(_splitter);
+            _frame?.Parent?.Controls.Remove(_frame);
+            if (!keepFrame && _frame != null)
+            {
+                RemoveControl();
+                _splitter.Dispose();
+                _frame.Dispose();
+                _frame = null;
+                _caption = null;
+            }
+        }
+
+        private void RemoveControl()
+        {
+            if (_frame != null && _control != null)
+            {
+                _frame.Controls.Remove(_control);
+            }
+        }
+
+        private void AttachControl()
+        {
+            if (_frame != null && _control != null)
+            {
+                _control.Dock = DockStyle.Fill;
+                _frame.Controls.Add(_control);
+                _frame.Controls.SetChildIndex(_control, 0);
+            }
+        }
+    }
+
+    public class PaneSettings
+    {
+        public DefaultableBoolean AllowClose { get; set; }
     }
 }
