@@ -4,7 +4,8 @@ set -uo pipefail
 cd "$(dirname "$0")/.."
 dotnet build tests/TalbeNia.Tests/TalbeNia.Tests.csproj -nologo -v q || exit 1
 out=tests/TalbeNia.Tests/bin/Debug/net48
-export MONO_IOMAP=all
+mkdir -p obj/unit && gcc -shared -fPIC -O2 -o obj/unit/ptyioctl.so stubs/unit/ptyioctl.c -ldl || exit 1
+export MONO_IOMAP=all LD_PRELOAD=$PWD/obj/unit/ptyioctl.so
 # A home of its own keeps the registry and the record folder of the tests apart from the user's.
 export HOME=$(mktemp -d)
 runner=(mono "$out/xunit.console.exe" "$out/TalbeNia.Tests.dll" -noappdomain -noshadow "$@")

@@ -71,16 +71,11 @@ namespace TalbeNia.Tests
         }
 
         /// <summary>
-        /// Builds the services once, as the program does at start, and runs the link's events on
-        /// this thread, as the window's message loop does.
+        /// Starts the program, which builds the services.
         /// </summary>
         public static void StartServices()
         {
-            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
-            if (ServiceManager.ConfigService == null)
-            {
-                ServiceManager.Initialize();
-            }
+            App.Start();
         }
 
         public static bool WaitUntil(Func<bool> condition, int milliseconds = 10000)

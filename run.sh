@@ -1,0 +1,20 @@
+#!/usr/bin/env bash
+# Builds and starts TalbeNia under Mono with the unit stand-in on port 9 (stubs/unit), under Xvfb
+# when there is no display. Extra arguments go to the program (e.g. a .dvr file to replay).
+set -euo pipefail
+cd "$(dirname "$0")"
+dotnet build TalbeNia.csproj -nologo -v q
+out=$PWD/bin/Debug/net48
+mkdir -p obj/unit
+gcc -shared -fPIC -O2 -o obj/unit/ptyioctl.so stubs/unit/ptyioctl.c -ldl
+python3 stubs/unit/units.py --port 9 --dir "$out" > obj/unit/units.log 2>&1 &
+units=$!
+trap 'kill $units 2>/dev/null || true' EXIT
+until grep -q READY obj/unit/units.log; do sleep 0.2; kill -0 $units; done
+cd "$out"
+export MONO_IOMAP=all LD_PRELOAD=$PWD/../../../obj/unit/ptyioctl.so
+if [ -z "${DISPLAY:-}" ]; then
+  xvfb-run -a -s "-screen 0 1400x900x24" mono TalbeNia.exe "$@"
+else
+  mono TalbeNia.exe "$@"
+fi
