@@ -26,6 +26,16 @@ namespace TalbeNia.View
         }
 
         /// <summary>
+        /// A table that fills its panel comes first in the panel's order, so the tables docked at
+        /// its sides keep their place.
+        /// </summary>
+        protected override void OnParentChanged(System.EventArgs e)
+        {
+            base.OnParentChanged(e);
+            if (Dock == DockStyle.Fill && Parent != null) BringToFront();
+        }
+
+        /// <summary>
         /// The gadget shown; setting it binds the grid and applies the widths and appearance of
         /// its rule.
         /// </summary>

@@ -88,8 +88,9 @@ class Indoor:
                                                 b8(self.pipe_out + 40), eev >> 8 & 0xFF, eev & 0xFF,
                                                 0x01 if self.thermo else 0])
 
-    def announce(self):
-        return frame(self.addr, TOOL, 0xEA, [self.code])
+    def announce(self, to=0xFF):
+        """Its entry frame: to every node when it announces itself, to the writer when asked."""
+        return frame(self.addr, to, 0xEA, [self.code])
 
 
 class Outdoor:
@@ -310,7 +311,7 @@ class Bus:
     def option(self, u, mode, d):
         # request: 32 F1 addr CMD op group d2..d6 00; CMD 0A entry, 08 general, 09 extend
         if mode == 0x0A:
-            self.send(u.addr, u.announce(), 0.03)
+            self.send(u.addr, u.announce(TOOL), 0.03)
             return
         op, group = d[0], d[1]
         if group not in (1, 2, 3) or op not in (0, 1):

@@ -68,8 +68,8 @@ namespace TalbeNia.Tests
         }
 
         /// <summary>
-        /// Runs the action while answering every message box it shows with the button given;
-        /// gives the texts of the boxes.
+        /// Runs the action while answering every message box it shows with the button given, or OK
+        /// where the box has no such button; gives the texts of the boxes.
         /// </summary>
         public static List<string> Answering(DialogResult answer, Action action)
         {
@@ -78,7 +78,8 @@ namespace TalbeNia.Tests
             {
                 if (form.GetType().Name != "MessageBoxForm") return false;
                 texts.Add(form.Text + ": " + Field(form, "msgbox_text"));
-                ((Button[])Field(form, "buttons")).First(b => b != null && b.Text == answer.ToString()).PerformClick();
+                Button[] buttons = ((Button[])Field(form, "buttons")).Where(b => b != null).ToArray();
+                (buttons.FirstOrDefault(b => b.Text == answer.ToString()) ?? buttons.First(b => b.Text == "OK")).PerformClick();
                 return true;
             }, action);
             return texts;

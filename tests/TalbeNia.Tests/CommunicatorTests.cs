@@ -12,6 +12,7 @@ namespace TalbeNia.Tests
     {
         private static List<DataEntity> Replay(string path, List<DateTime> timeStamps = null)
         {
+            App.Start();
             List<DataEntity> entities = new List<DataEntity>();
             bool finished = false;
             FileCommunicator communicator = new FileCommunicator(path, 16, UserInfo.Guest);
@@ -85,6 +86,7 @@ namespace TalbeNia.Tests
             info.ModelName = "VRF Standard";
             info.ModelKey = "VRF_S";
             info.Version = "1.0.0";
+            App.Start();
             SaveRawData recorder = new SaveRawData(info);
             recorder.Initialize();
             DateTime sent = DateTime.Now;

@@ -20,6 +20,7 @@ namespace TalbeNia.Tests
         [Fact]
         public void DisplayRuleParsesIntoFramesAndGadgetsWhoseEntitiesTakeValues()
         {
+            App.Start();
             List<GadgetFrame> frames = new List<GadgetFrame>();
             List<GadgetBase> gadgets = new List<GadgetBase>();
             DisplayRuleParser parser = new DisplayRuleParser();

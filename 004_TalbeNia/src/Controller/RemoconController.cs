@@ -497,12 +497,13 @@ namespace TalbeNia.Controller
             // "-" stays in each cell until the first update for that column.
             string[] strNewItemArr = new string[]{strNewSubItemArr[0], "-", "-", "-", "-"};
             ListViewItem item = new ListViewItem(strNewItemArr);
+            item.Name = strNewSubItemArr[0];
             _uiUnitList.Items.Add(item);
 
             for (int idx = 0; idx < strNewSubItemArr.Length; idx++)
             {
-                // Naming subitem 0 also names the item, so Items["05"] finds this row. Each name
-                // is also the data ID of the entity registered for that cell.
+                // The item is named like subitem 0, so Items["05"] finds this row. Each name is
+                // also the data ID of the entity registered for that cell.
                 item.SubItems[idx].Name = strNewSubItemArr[idx];
                 GadgetEntity entity = new GadgetEntity(new DisplayKEY(address, strNewSubItemArr[idx]));
                 entity.Name = _uiUnitList.Columns[1].Text;
