@@ -10,7 +10,10 @@ namespace TalbeNia.Tests
     /// </summary>
     internal sealed class Units : IDisposable
     {
-        public const int Port = 9;
+        /// <summary>
+        /// Port 9, or the one TALBENIA_UNIT_PORT names, so that test runs side by side do not meet.
+        /// </summary>
+        public static readonly int Port = int.Parse(Environment.GetEnvironmentVariable("TALBENIA_UNIT_PORT") ?? "9");
         private Process _process;
 
         public Units(string arguments = "")
