@@ -77,6 +77,16 @@ namespace TalbeNia.View
             }
         }
 
+        /// <summary>
+        /// The lamp's blinking is shared by the program, so a closed window leaves it.
+        /// </summary>
+        protected override void OnFormClosed(FormClosedEventArgs e)
+        {
+            StopFlicker();
+            FlickerTimer.FlickerToggled -= new System.EventHandler<BoolEventArgs>(FlickerTimer_FlickerToggled);
+            base.OnFormClosed(e);
+        }
+
         private void StopFlicker()
         {
             if (_isFlickering)

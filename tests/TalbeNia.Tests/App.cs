@@ -20,9 +20,11 @@ namespace TalbeNia.Tests
         public static MainFrame Frame;
         public static MainController Controller;
         /// <summary>
-        /// What the status bar showed for the port when the program started.
+        /// What the status bar showed for the port, and which tools were enabled, when the
+        /// program started.
         /// </summary>
         public static string PortTextAtStart;
+        public static Dictionary<string, bool> EnabledAtStart;
 
         /// <summary>
         /// Starts the program once: the main window and its controller, shown, with the link's
@@ -38,6 +40,7 @@ namespace TalbeNia.Tests
             Frame.Show();
             Application.DoEvents();
             PortTextAtStart = Frame._statusBar.Panels[3].Text;
+            EnabledAtStart = Frame._uiRibbonManager.Tools.ToDictionary(tool => tool.Key, tool => tool.SharedProps.Enabled);
         }
 
         public static RibbonController Ribbon

@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Infragistics.Win.UltraWinToolbars;
@@ -20,9 +21,9 @@ namespace TalbeNia.Tests
             Assert.StartsWith("Ver. ", App.Frame._statusBar.Panels[2].Text);
             Assert.Matches("^COM [0-9]+$", App.PortTextAtStart);
             Assert.False(App.Frame._uiRibbonManager.Ribbon.Tabs["Replay"].Visible);
-            Assert.False(App.Tool("Controller").SharedProps.Enabled);
-            Assert.False(App.Tool("RawdataViewer").SharedProps.Enabled);
-            Assert.True(App.Tool("IndoorOptionWriter").SharedProps.Enabled);
+            Assert.False(App.EnabledAtStart["Controller"]);
+            Assert.False(App.EnabledAtStart["RawdataViewer"]);
+            Assert.True(App.EnabledAtStart["IndoorOptionWriter"]);
             Assert.True(App.Tool("Recently used list").SharedProps.Visible);
         }
 
@@ -108,6 +109,26 @@ namespace TalbeNia.Tests
             finally
             {
                 ServiceManager.ConfigService.USER = UserInfo.Guest;
+            }
+        }
+    
+        [Fact]
+        public void CloseSavesTheLayoutAndClosesTheServices()
+        {
+            using (new Units())
+            {
+                MonitoringTests.Connect();
+                string layout = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + FilePathName.settingDirectory + "/VRF_S.layout.xml";
+                File.Delete(layout);
+                // The window stays open for the next tests; its own closing handler still runs first.
+                FormClosingEventHandler keepOpen = (s, e) => e.Cancel = true;
+                App.Frame.FormClosing += keepOpen;
+
+                App.Click("Close");
+
+                App.Frame.FormClosing -= keepOpen;
+                Assert.True(File.Exists(layout));
+                Assert.Equal(CommunicationStatus.Closed, ServiceManager.CommunicationService.Status);
             }
         }
     }
