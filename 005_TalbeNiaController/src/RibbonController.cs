@@ -1572,17 +1572,14 @@ namespace TalbeNia.Controller
         }
 
         /// <summary>
-        /// The request is sent before BaseInfo is assigned. IsReportWizard false routes progress to
-        /// the progress-bar handler.
+        /// BaseInfo is assigned before the request, which starts the backup from it. IsReportWizard
+        /// false routes progress to the progress-bar handler.
         /// </summary>
         private void EEPROMBackup_ToolClick(object sender, ToolClickEventArgs e)
         {
             if (!ServiceManager.CommunicationService.CanSendCommand)
                 return;
             
-            ServiceManager.DeviceErrorHistoryService.IsReportWizard = false;
-            ServiceManager.DeviceErrorHistoryService.SendRequestErrorHistory();
-
             BackupInfo info = new BackupInfo();
             info.BackupDirectory = ServiceManager.ConfigService.GetRecordFolderPath();
             info.ModelName = SelectedProject.RegionalName;
@@ -1591,6 +1588,8 @@ namespace TalbeNia.Controller
 
             ServiceManager.DeviceErrorHistoryService.BaseInfo = info;
             
+            ServiceManager.DeviceErrorHistoryService.IsReportWizard = false;
+            ServiceManager.DeviceErrorHistoryService.SendRequestErrorHistory();
         }
 
         private void defaultDisplayButton_ToolClick(object sender, ToolClickEventArgs e)
