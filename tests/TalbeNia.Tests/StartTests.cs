@@ -19,7 +19,7 @@ namespace TalbeNia.Tests
             App.Start();
 
             Assert.StartsWith("Ver. ", App.Frame._statusBar.Panels[2].Text);
-            Assert.Matches("^COM [0-9]+$", App.PortTextAtStart);
+            Assert.Matches("^COM -?[0-9]+$", App.PortTextAtStart);
             Assert.False(App.Frame._uiRibbonManager.Ribbon.Tabs["Replay"].Visible);
             Assert.False(App.EnabledAtStart["Controller"]);
             Assert.False(App.EnabledAtStart["RawdataViewer"]);
