@@ -139,7 +139,11 @@ namespace TalbeNia.Controller
             else
             {
                 _uiView.ShowWarningMessageBox(LocalText.GetInstance().GetAppText("MenuAddOn_Tools_IndoorOptionWriter"), LocalText.GetInstance().GetAppText("DlgIndoorOption_CheckCommSetting"));
+                // A writer that could not open stops as a closed one does, so it sends nothing on
+                // a later link.
+                _indoorOptionWritingView_FormClosing(_uiView, null);
             }
+            _uiView.Dispose();
         }
 
         private void UpdateUI()
@@ -581,10 +585,12 @@ namespace TalbeNia.Controller
         /// <param name="e"></param>
         private void _indoorOptionWritingView_FormClosing(Object sender, FormClosingEventArgs e)
         {
-            // On close the timeout handler is detached first, then the worker loop is told to
-            // stop, then the timer and the line are closed. Once the port is closed, no later
-            // timeout can try to resend on it.
+            // On close the timeout and link handlers are detached first, then the worker loop is
+            // told to stop, then the timer and the line are closed. Once the port is closed, no
+            // later timeout or reply can try to send on it or on a later link.
             IndoorOptionRequest.TimeOutRaised -= IndoorOptionRequest_TimeOutRaised;
+            ServiceManager.CommunicationService.PacketReceived -= _communicationService_PacketReceived;
+            ServiceManager.CommunicationService.EntityReceived -= _communicationService_EntityReceived;
             this._isDisposing = true;
             IndoorOptionRequest.StopTimeoutTimer();
             ServiceManager.CommunicationService.Close(CommunicationStatus.OnLine);
