@@ -129,6 +129,9 @@ namespace TalbeNia.Tests
                 App.Frame.FormClosing -= keepOpen;
                 Assert.True(File.Exists(layout));
                 Assert.Equal(CommunicationStatus.Closed, ServiceManager.CommunicationService.Status);
+
+                // The ribbon of the window kept open goes back to the closed state.
+                typeof(Controller.RibbonController).GetMethod("DisconnectWork", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(App.Ribbon, null);
             }
         }
     }
