@@ -25,7 +25,7 @@ namespace TalbeNia.Controller
         private Timer _packetLampTimer;
         private string _replayFilePathByArgument = null;
 
-        public MainController(MainFrame mainFrame)
+        public MainController(MainFrame mainFrame, string replayFile)
         {
             
 
@@ -36,9 +36,8 @@ namespace TalbeNia.Controller
             this._mainFrame = mainFrame;
             this._mainFrame.Load += new EventHandler(_mainFrame_Load);
             this._mainFrame.FormClosing += new FormClosingEventHandler(_mainFrame_FormClosing);
-            // This runs inside the base constructor, so _replayFilePathByArgument is still null
-            // here. The replay-argument branch in InitializeSystem therefore cannot take the file,
-            // and the last project opens instead.
+            // Start by command line argument: set before InitializeSystem, which reads it.
+            _replayFilePathByArgument = replayFile;
             this.InitializeSystem();
         }
 
@@ -63,11 +62,9 @@ namespace TalbeNia.Controller
 
         #endregion
 
-        public MainController(MainFrame mainFrame, string replayFile) 
-            : this(mainFrame)
+        public MainController(MainFrame mainFrame)
+            : this(mainFrame, null)
         {
-            // Start by command line argument...
-            _replayFilePathByArgument = replayFile;
         }
 
         /// <summary>
