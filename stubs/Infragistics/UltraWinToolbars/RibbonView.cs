@@ -43,6 +43,13 @@ namespace Infragistics.Win.UltraWinToolbars
             TabPage[] wanted = _manager.Ribbon.Tabs.Where(tab => tab.Visible).Select(tab => _pages[tab]).ToArray();
             if (!wanted.SequenceEqual(TabPages.Cast<TabPage>()))
             {
+                // Mono moves the form's active control out of a page as it goes and then reads the
+                // old selected index, past the pages left: make the ribbon itself active first.
+                Form form = FindForm();
+                if (form != null && Contains(form.ActiveControl))
+                {
+                    form.ActiveControl = this;
+                }
                 TabPages.Clear();
                 TabPages.AddRange(wanted);
             }
