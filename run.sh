@@ -2,6 +2,8 @@
 # Builds and starts TalbeNia under Mono with the unit stand-in on port 9 (stubs/unit), under Xvfb
 # when there is no display. Extra arguments go to the program (e.g. a .dvr file to replay).
 set -euo pipefail
+# A recording given by a path from where the command was typed: made absolute for the cd below.
+args=(); for arg in "$@"; do args+=("$(realpath -m -- "$arg")"); done
 cd "$(dirname "$0")"
 dotnet build TalbeNia.csproj -nologo -v q
 out=$PWD/bin/Debug/net48
@@ -14,7 +16,7 @@ until grep -q READY obj/unit/units.log; do sleep 0.2; kill -0 $units; done
 cd "$out"
 export MONO_IOMAP=all LD_PRELOAD=$PWD/../../../obj/unit/ptyioctl.so
 if [ -z "${DISPLAY:-}" ]; then
-  xvfb-run -a -s "-screen 0 1400x900x24" mono TalbeNia.exe "$@"
+  xvfb-run -a -s "-screen 0 1400x900x24" mono TalbeNia.exe "${args[@]}"
 else
-  mono TalbeNia.exe "$@"
+  mono TalbeNia.exe "${args[@]}"
 fi
