@@ -1,3 +1,6 @@
+using System;
+using System.Diagnostics;
+using System.IO.Ports;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -38,6 +41,25 @@ namespace TalbeNia.Tests
         private static PropertyInfo PaneSize
         {
             get { return typeof(DockableControlPane).GetProperty("Size", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance); }
+        }
+
+        /// <summary>
+        /// Runs the action with /dev/name listed as a serial port: a link to nowhere, made unless the
+        /// name is present and removed after (CI drops such links that a killed run leaves).
+        /// </summary>
+        private static void WithPortLink(string name, Action action)
+        {
+            string path = "/dev/" + name;
+            bool made = !SerialPort.GetPortNames().Contains(path);
+            if (made) Process.Start("ln", "-s /nonexistent/" + name + " " + path).WaitForExit();
+            try
+            {
+                action();
+            }
+            finally
+            {
+                if (made) Process.Start("rm", "-f " + path).WaitForExit();
+            }
         }
 
         [Fact]
@@ -84,13 +106,23 @@ namespace TalbeNia.Tests
 
             App.DropDown("Open Project");
             App.Click("VRF_S");
-            ServiceManager.ConfigService.SelectedPort = 99;
-            Assert.Contains(App.Answering(DialogResult.Yes, () => App.Click("Connect")), t => t.Contains(LocalText.GetInstance().GetAppText("MainMenu_MsgInvalidPort")));
+            // A port that is not present falls back to the lowest name, which is port 0, "no port",
+            // while ttyACM0 is listed: it sorts before every ttyS and ttyUSB name.
+            WithPortLink("ttyACM0", () =>
+            {
+                ServiceManager.ConfigService.SelectedPort = Units.FreePort(1);
+                Assert.Contains(App.Answering(DialogResult.Yes, () => App.Click("Connect")), t => t.Contains(LocalText.GetInstance().GetAppText("MainMenu_MsgInvalidPort")));
+            });
 
             using (new Units())
             {
-                ServiceManager.ConfigService.SelectedPort = 7;
-                Assert.Contains(App.Answering(DialogResult.Yes, () => App.Click("Connect")), t => t.Contains("Open error: COM7"));
+                // Listed, so it is taken, but there is no COM<port> in the program's folder to open.
+                int port = Units.FreePort(1);
+                WithPortLink("ttyS" + port, () =>
+                {
+                    ServiceManager.ConfigService.SelectedPort = port;
+                    Assert.Contains(App.Answering(DialogResult.Yes, () => App.Click("Connect")), t => t.Contains("Open error: COM" + port));
+                });
             }
             Assert.Equal(CommunicationStatus.Closed, ServiceManager.CommunicationService.Status);
         }

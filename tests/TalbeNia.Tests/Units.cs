@@ -1,20 +1,34 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.IO.Ports;
+using System.Linq;
 using System.Windows.Forms;
+using TalbeNia.Shared;
 
 namespace TalbeNia.Tests
 {
     /// <summary>
-    /// The unit stand-in (stubs/unit/units.py) on port 9, linked into the program's folder.
+    /// The unit stand-in (stubs/unit/units.py) on its port, linked into the program's folder.
     /// </summary>
     internal sealed class Units : IDisposable
     {
         /// <summary>
-        /// Port 9, or the one TALBENIA_UNIT_PORT names, so that test runs side by side do not meet.
+        /// The lowest free port from 9, or the one TALBENIA_UNIT_PORT names, so that test runs side by
+        /// side do not meet.
         /// </summary>
-        public static readonly int Port = int.Parse(Environment.GetEnvironmentVariable("TALBENIA_UNIT_PORT") ?? "9");
+        public static readonly int Port = int.Parse(Environment.GetEnvironmentVariable("TALBENIA_UNIT_PORT") ?? FreePort(9).ToString());
         private Process _process;
+
+        /// <summary>
+        /// The lowest number from the one given that no present serial port has.
+        /// </summary>
+        public static int FreePort(int from)
+        {
+            int[] present = SerialPort.GetPortNames().Select(name => name.ExtractValidPortNum()).ToArray();
+            while (present.Contains(from)) from++;
+            return from;
+        }
 
         public Units(string arguments = "")
         {
