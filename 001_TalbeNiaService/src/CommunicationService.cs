@@ -162,7 +162,8 @@ namespace TalbeNia.Service
         /// <summary>
         /// Asks the first outdoor unit for its error history (SendPacketType.RequestEEPROMData:
         /// mode F4 from this PC, F1, to C8). The backup run starts before the request goes out, so
-        /// the records that answer it are read as error history.
+        /// the records that answer it are read as error history; the tokenizer's timeout ends it
+        /// when none does.
         /// </summary>
         public void SendRequestErrorHistory()
         {
@@ -171,6 +172,7 @@ namespace TalbeNia.Service
             byte[] request = { 0x32, 0xF1, 0xC8, 0xF4, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x34 };
             for (int i = 1; i <= 11; i++) request[12] ^= request[i];
             Remocon_PacketSent(this, new PacketSentEventArgs(request));
+            if (_serialCommunicator != null) _serialCommunicator.ArmErrorHistoryTimer();
         }
 
         public void StartBackupData(BackupInfo info)

@@ -149,6 +149,16 @@ namespace TalbeNia.Communicator
         }
 
         /// <summary>
+        /// Arms the tokenizer's error-history timeout as each record does, so that a request no
+        /// record answers still ends the backup run.
+        /// </summary>
+        public void ArmErrorHistoryTimer()
+        {
+            _tokenizer.DisposeTimer();
+            _tokenizer.CreateTimer(0, 0, 3);
+        }
+
+        /// <summary>
         /// 통신을 중지하는 함수
         /// </summary>
         public virtual void Close()

@@ -30,8 +30,8 @@ namespace TalbeNia.Communicator
         // ERROR HISTORY專用tempBuffer
         private DataBuffer _eepromBuffer;
         /// <summary>
-        /// Armed after each accepted error-history part; if it fires before the next part,
-        /// ErrorHistoryBackupRun is raised.
+        /// Armed by the request and after each accepted error-history part; if it fires before the
+        /// next part, ErrorHistoryBackupRun is raised.
         /// </summary>
         private Timer _eepromTimer;
 

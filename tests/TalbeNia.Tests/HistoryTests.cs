@@ -69,6 +69,37 @@ namespace TalbeNia.Tests
         }
 
         [Fact]
+        public void ABackupThatNoUnitAnswersEndsAndTheWindowIsEnabledAgain()
+        {
+            using (Units units = new Units())
+            {
+                MonitoringTests.Connect();
+                List<bool> runs = new List<bool>();
+                EventHandler<BoolEventArgs> onRun = (s, e) => runs.Add(e.Boolean);
+                ServiceManager.DeviceErrorHistoryService.ErrorHistoryBackupRun += onRun;
+                units.Signal("STOP");
+                try
+                {
+                    App.Answering(DialogResult.OK, () =>
+                    {
+                        App.Click("Abnormal Data Backup");
+                        Assert.False(App.Frame.Enabled);
+                        Assert.True(TestData.WaitUntil(() => runs.Count == 2));
+                    });
+                    Assert.Equal(new[] { true, false }, runs);
+                    Assert.True(App.Frame.Enabled);
+                    Assert.False(((Form)App.Field(App.Ribbon, "_eepromPregressBar")).Visible);
+                }
+                finally
+                {
+                    units.Signal("CONT");
+                    ServiceManager.DeviceErrorHistoryService.ErrorHistoryBackupRun -= onRun;
+                    MonitoringTests.Disconnect();
+                }
+            }
+        }
+
+        [Fact]
         public void ReportWizardSavesTheThreePagesAndClosingEnablesTheBackup()
         {
             using (new Units())
