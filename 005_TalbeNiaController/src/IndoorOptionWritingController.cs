@@ -559,9 +559,8 @@ namespace TalbeNia.Controller
                             );
                     }
 
-                    // The address column is parsed as hex, while rows are written as two-digit
-                    // decimal. For example, the row "10" parses as 16.
-                    Int32 sourceAddress = Int32.Parse(item.SubItems[0].Text, System.Globalization.NumberStyles.HexNumber);
+                    // Rows are written as two-digit decimal (AddListViewItem).
+                    Int32 sourceAddress = Int32.Parse(item.SubItems[0].Text);
 
                     IndoorOptionRequest request =
                         new IndoorOptionRequest(sourceAddress, Mode.Entry, Operation.ReadOrNA, IndoorOptionType.None, IndoorOptionTask.Write);

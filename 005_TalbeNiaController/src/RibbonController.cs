@@ -678,6 +678,8 @@ namespace TalbeNia.Controller
             ListTool recentlyListButton = _thisToolbarManager.Tools["Recently used list"] as ListTool;
             LabelTool recentlyText = _thisToolbarManager.Tools["Recently Used"] as LabelTool;
 
+            recordButton.ToolClick -= new ToolClickEventHandler(openRecordFileButton_ToolClick);
+            recentlyListButton.ToolClick -= new ToolClickEventHandler(recentlyUsedList_ToolClick);
             recordButton.ToolClick += new ToolClickEventHandler(openRecordFileButton_ToolClick);
             recentlyListButton.ToolClick += new ToolClickEventHandler(recentlyUsedList_ToolClick);
 

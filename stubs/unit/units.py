@@ -2,9 +2,9 @@
 """Stand-in for the air-conditioning units on the RS-485 bus (TalbeNia, stubs/unit/).
 
 The real units cannot be had, so this program plays them on a pseudo-terminal: indoor units
-0x01, 0x02 and 0x05 and outdoor unit 0xC8. It links the pty as /dev/ttyS<n> (so Mono's
-SerialPort.GetPortNames lists it) and as COM<n> in the program's working folder (Mono opens
-"COM" + n as a relative path), prints "READY /dev/ttyS<n>" and then, all at once:
+0x01, 0x02 and 0x05 (and one at each --indoor address) and outdoor unit 0xC8. It links the pty
+as /dev/ttyS<n> (so Mono's SerialPort.GetPortNames lists it) and as COM<n> in the program's
+working folder (Mono opens "COM" + n as a relative path), prints "READY /dev/ttyS<n>" and then, all at once:
   - sends monitoring frames (mode 0x20 indoor, 0x20/0x21 outdoor) about once a second, with
     values computed each tick from a small model of the units;
   - obeys remote-control frames (32 D0 addr B0 ...);
@@ -191,6 +191,7 @@ class Bus:
         self.units = [Indoor(0x01, 1, True, True, 1, 2, 24, 27.5),
                       Indoor(0x02, 2, True, False, 0, 0, 22, 25.5),
                       Indoor(0x05, 3, False, True, 3, 3, 25, 26.0)]
+        self.units += [Indoor(a, 1, True, False, 0, 0, 23, 26.0) for a in args.indoor]
         self.by_addr = {u.addr: u for u in self.units}
         self.out = Outdoor(args.refrigerant)
         self.queue, self.seq, self.rx = [], 0, bytearray()
@@ -382,6 +383,8 @@ def main():
     ap.add_argument('--port', type=int, default=9, help='links /dev/ttyS<n> and COM<n> (default 9)')
     ap.add_argument('--dir', default='.', help="the program's working folder, where COM<n> goes")
     ap.add_argument('--refrigerant', action='store_true', help='start in refrigerant detection')
+    ap.add_argument('--indoor', type=int, action='append', default=[],
+                    help='one more indoor unit (4-way cassette, with option codes) at this address')
     args = ap.parse_args()
     bus = Bus(args)
     dev, com = '/dev/ttyS%d' % args.port, os.path.join(os.path.abspath(args.dir), 'COM%d' % args.port)

@@ -135,6 +135,27 @@ namespace TalbeNia.Tests
         }
 
         [Fact]
+        public void AWriteToAUnitListedAtAddressTwelveGoesToAddressTwelve()
+        {
+            using (new Units("--indoor 12"))
+            {
+                InWriter((view, writer) =>
+                {
+                    Assert.True(TestData.WaitUntil(() => BothRead(view) && (Cell(view, "12", 3) ?? "").Contains("-"), 15000));
+                    view._uiListView.Items["01"].Checked = false;
+                    view._uiListView.Items["02"].Checked = false;
+                    List<byte> sentTo = new List<byte>();
+                    writer.SendQueuePushed += (s, e) => sentTo.Add(e.Packet[2]);
+
+                    Assert.Empty(TypeProductCodeAndWrite(view, "12345ABCDE0F1E23C4B5"));
+                    Assert.True(TestData.WaitUntil(() => Cell(view, "12", 2) == "012345-1ABCDE-20F1E2-33C4B5", 15000));
+                    Assert.Contains((byte)12, sentTo);
+                    Assert.DoesNotContain((byte)0x12, sentTo);
+                });
+            }
+        }
+
+        [Fact]
         public void AWriteToAUnitThatDoesNotAnswerFailsAfterThreeSends()
         {
             using (Units units = new Units())

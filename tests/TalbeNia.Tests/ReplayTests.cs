@@ -54,8 +54,7 @@ namespace TalbeNia.Tests
 
         /// <summary>
         /// Presses "Open Record File", chooses the file in the open dialog and says yes to closing
-        /// what runs; gives the folder the (first) dialog started in. After the About box has
-        /// unlocked the service user the tool opens the dialog twice.
+        /// what runs; gives the folder the dialog started in.
         /// </summary>
         private static string OpenThroughDialog(string path)
         {
@@ -64,7 +63,7 @@ namespace TalbeNia.Tests
             {
                 if (form.GetType().Name != "DialogForm") return false;
                 FileDialog dialog = (FileDialog)App.Field(form, "owner");
-                startFolder = startFolder ?? dialog.InitialDirectory;
+                startFolder = dialog.InitialDirectory;
                 ((ComboBox)App.Field(dialog, "fileNameComboBox")).Text = path;
                 ((Button)App.Field(dialog, "openSaveButton")).PerformClick();
                 return true;

@@ -105,6 +105,17 @@ namespace TalbeNia.Tests
                 }, () => App.Click("AboutTalbeNia"));
 
                 Assert.Equal(UserInfo.ServiceCenter, ServiceManager.ConfigService.USER);
+
+                // The unlock sets up the record tools again; each still opens one dialog.
+                int dialogs = 0;
+                App.WhileShown<Form>(form =>
+                {
+                    if (form.GetType().Name != "DialogForm") return false;
+                    dialogs++;
+                    ((Button)App.Field(App.Field(form, "owner"), "cancelButton")).PerformClick();
+                    return true;
+                }, () => App.Click("Open Record File"));
+                Assert.Equal(1, dialogs);
             }
             finally
             {
