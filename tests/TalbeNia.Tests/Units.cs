@@ -17,7 +17,7 @@ namespace TalbeNia.Tests
         /// The lowest free port from 9, or the one TALBENIA_UNIT_PORT names, so that test runs side by
         /// side do not meet.
         /// </summary>
-        public static readonly int Port = int.Parse(Environment.GetEnvironmentVariable("TALBENIA_UNIT_PORT") ?? FreePort(9).ToString());
+        public static readonly int Port = Environment.GetEnvironmentVariable("TALBENIA_UNIT_PORT") is string port ? int.Parse(port) : FreePort(9);
         private Process _process;
 
         /// <summary>
