@@ -171,6 +171,7 @@ namespace TalbeNia.Service
 			string curLang = Thread.CurrentThread.CurrentUICulture.TwoLetterISOLanguageName;
 
 			doc = new XPathDocument(reader);
+			reader.Close();
 			xnav = doc.CreateNavigator();
 			// True when any Locale element under Project has the current UI two-letter language
 			// code.
@@ -499,15 +500,16 @@ namespace TalbeNia.Service
         private void DeleteSettingDirIfVersionModified()
         {
             string tempVer = GetUserKeyRegistry("Version");
-            // Any difference from the stored version, or no stored value, writes the new version
-            // first and then removes the Setting folder; a failure to delete is ignored.
+            // Any difference from the stored version, or no stored value, removes the Setting
+            // folder and then writes the new version; a failure to delete leaves the old version,
+            // so the next start tries again.
             if (tempVer == null || _version != tempVer)
             {
-                SetUserKeyRegistry("Version", _version);
                 string path = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\S-NET pro\\Setting";
                 try
                 {
-                    System.IO.Directory.Delete(path, true);
+                    if (System.IO.Directory.Exists(path)) System.IO.Directory.Delete(path, true);
+                    SetUserKeyRegistry("Version", _version);
                 }
                 catch (Exception e1)
                 {

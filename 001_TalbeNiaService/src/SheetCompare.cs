@@ -26,8 +26,8 @@ namespace TalbeNia.Service
             }
             else
             {
-                // With two different types the result is only decided by x's type, so Compare(a,
-                // b) and Compare(b, a) can both return -1 for some pairs.
+                // Two different types: outdoor units, indoor units, the other types by name, and
+                // mode change units last.
                 switch (xType)
                 {
                     case "OutdoorUnit":
@@ -41,11 +41,15 @@ namespace TalbeNia.Service
                     case "ModeChangeUnit":
                         return 1;//yType 타입 자리를 앞으로
                     default:
+                        if (yType == "OutdoorUnit" || yType == "IndoorUnit")
+                            return 1;
+                        if (yType != "ModeChangeUnit")
+                            return String.Compare(xType, yType);
                         break;
 
                 }
-                // Reached for indoor-vs-other and for any type not listed, which then sorts ahead
-                // of the other name.
+                // Reached for indoor-vs-other and for any other type against a mode change unit,
+                // which then sorts ahead of the other name.
                 return -1;//그대로
             }
         }

@@ -30,6 +30,16 @@ namespace TalbeNia.Tests
         }
 
         [Fact]
+        public void SheetsSortOutdoorThenIndoorThenOtherTypesByNameThenModeChangeUnits()
+        {
+            List<string> names = new List<string> { "Kit 3", "IndoorUnit 12", "ModeChangeUnit 1", "Ventilator 2", "OutdoorUnit 200", "IndoorUnit 2", "Kit 1" };
+
+            names.Sort(new SheetCompare());
+
+            Assert.Equal(new[] { "OutdoorUnit 200", "IndoorUnit 2", "IndoorUnit 12", "Kit 1", "Kit 3", "Ventilator 2", "ModeChangeUnit 1" }, names);
+        }
+
+        [Fact]
         public void MissingMarketDivisionFileStopsTheConfiguration()
         {
             string path = Application.StartupPath + "/Projects/MarketDivisionInfo.xml";
