@@ -52,12 +52,12 @@ namespace TalbeNia.Shared
         }
 
         /// <summary>
-        /// Equality compares only hash codes, so a distinct key that hashes the same counts as
-        /// equal; a null argument throws.
+        /// Equal to another key of the same text only.
         /// </summary>
         public override bool Equals(object obj)
         {
-            return _key.GetHashCode() == obj.GetHashCode();
+            DisplayKEY other = obj as DisplayKEY;
+            return other != null && _key == other._key;
         }
     }
 }

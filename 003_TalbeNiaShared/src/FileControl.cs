@@ -107,8 +107,7 @@ namespace TalbeNia.Shared
                 // reached.
                 if (_line.Contains("StartDateStamp"))
                 {
-                    // A line without '=' yields a single token, so reading _token[1] throws rather
-                    // than returning false.
+                    // A line without '=' yields a single token and is no date.
                     string[] _token = _line.Split(new char[] { '=' });
 
                     // Unanchored pattern: "2024-01-015" or a date with trailing text still
@@ -117,7 +116,7 @@ namespace TalbeNia.Shared
 
                     _streamReader.Close();
 
-                    if (Regex.IsMatch(_token[1], _valuePattern)) return true;
+                    if (_token.Length > 1 && Regex.IsMatch(_token[1], _valuePattern)) return true;
 
                     return false;
                 }
@@ -155,8 +154,8 @@ namespace TalbeNia.Shared
 
                     _streamReader.Close();
                     // Everything between the first and second '=' is returned trimmed; text after
-                    // a second '=' is dropped.
-                    return _token[1].Trim();
+                    // a second '=' is dropped, and a line without '=' names no model.
+                    return _token.Length > 1 ? _token[1].Trim() : null;
                 }
             }
             _streamReader.Close();

@@ -62,5 +62,26 @@ namespace TalbeNia.Tests
             Assert.Equal("2", count.Value.ToString());
             Assert.True(redrawn);
         }
+
+        [Fact]
+        public void GadgetFindsAnEntityByItsOwnKeyOnly()
+        {
+            // Two keys whose texts share a hash code.
+            Dictionary<int, DisplayKEY> byHash = new Dictionary<int, DisplayKEY>();
+            DisplayKEY key = null, other = null;
+            for (int i = 0; other == null; i++)
+            {
+                key = new DisplayKEY(i % 64, "T" + i / 64);
+                if (!byHash.TryGetValue(key.GetHashCode(), out other)) byHash.Add(key.GetHashCode(), key);
+            }
+            ContainerGadget gadget = new ContainerGadget();
+            gadget.AddGadgetValueEntity(new GadgetEntity(other));
+            GadgetEntity found;
+
+            Assert.True(gadget.GetValueEntity(new DisplayKEY(other.DeviceAddr, other.ProtocolID), out found));
+            Assert.False(gadget.GetValueEntity(key, out found));
+            Assert.False(key.Equals(key.ToString()));
+            Assert.False(key.Equals(null));
+        }
     }
 }

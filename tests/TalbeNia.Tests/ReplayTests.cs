@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
 using Infragistics.Win.UltraWinToolbars;
@@ -208,6 +209,12 @@ namespace TalbeNia.Tests
                 OpenThroughDialog(record);
                 Assert.DoesNotContain(record, RecentList());
                 Assert.Equal(CommunicationStatus.Closed, ServiceManager.CommunicationService.Status);
+
+                // A start date key with no value is no start date.
+                string noDate = Recording(1);
+                File.WriteAllText(noDate, Regex.Replace(File.ReadAllText(noDate), "StartDateStamp=.*", "StartDateStamp"));
+                OpenThroughDialog(noDate);
+                Assert.DoesNotContain(noDate, RecentList());
             }
             finally
             {

@@ -76,6 +76,7 @@ namespace TalbeNia.Shared.Gadget
             // Loading the document runs the schema validation, so errors are reported here, before
             // any frame is built.
             XPathDocument xPathDocument = new XPathDocument(xmlReader);
+            xmlReader.Close();
             _currentNavigator = xPathDocument.CreateNavigator();
 
             // The manager is static and shared, so the static helpers below depend on a Parse
