@@ -126,8 +126,9 @@ namespace TalbeNia.Communicator
             }
             else if (_status == TalbeNia.Shared.CommunicationStatus.NAK)
             {
-                // After a NAK the link is reopened before resuming.
-                this._adapter.Open();
+                // After a NAK the link is reopened before resuming; a link that does not open
+                // stays as it is.
+                if (!this._adapter.Open()) return;
             }
             (_adapter as FileAdapter).RunState = true;
             // Start and Pause assume the adapter is a FileAdapter; on any other adapter the cast

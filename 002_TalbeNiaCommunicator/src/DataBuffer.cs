@@ -67,7 +67,7 @@ namespace TalbeNia.Communicator
         }
         public byte[] Read(int offset, int length)
         {
-            if (offset > UsedLength)
+            if (offset + length > UsedLength)
             {
                 throw new ApplicationException("Offset is long than length");
             }

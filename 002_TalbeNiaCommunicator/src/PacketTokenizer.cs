@@ -63,9 +63,10 @@ namespace TalbeNia.Communicator
         {
             _buffer.Clear();
             _eepromBuffer.Clear();
-            // Sets the field to null without disposing a running timer, so a timer left from an
-            // earlier session can still tick.
-            _eepromTimer = null;
+            // A timer left from an earlier session is stopped, and the earlier adapter no longer
+            // feeds this tokenizer.
+            DisposeTimer();
+            if (_adapter != null) _adapter.DataReceived -= _adapter_DataReceived;
             _adapter = adapter;
             _receivePacketType = ReceivePacketType.General;
 
@@ -231,16 +232,15 @@ namespace TalbeNia.Communicator
         /// </summary>
         private void ProcessGeneralPacket(DateTime timeStamp)
         {
-            // With fewer than 14 bytes neither packet form is tested, so a 7-byte address-conflict
-            // packet alone in the buffer is not reported until more bytes arrive.
-            if (_buffer.UsedLength < PacketLength)
+            // With fewer than 7 bytes neither packet form can be there yet.
+            if (_buffer.UsedLength < PacketLength_DuplicateAddr)
             {
                 return;
             }
 
-            // Takes the last 14 bytes, ending at the ENDMARK just written.
+            // Takes the last 14 bytes, or all there are, ending at the ENDMARK just written.
             byte[] packetCandidate =
-                        _buffer.ReadUntilPosition(PacketLength);
+                        _buffer.ReadUntilPosition(Math.Min(PacketLength, _buffer.UsedLength));
 
             if (IsValidGeneralPacket(packetCandidate))
             {

@@ -380,6 +380,7 @@ namespace TalbeNia.Communicator
         private void ParseErrorHistoryPacket(PacketReceivedEventArgs e)
         {
             byte[] packet = e.Packet;
+            _eepromDataTable.Clear();
 
             XPathNodeIterator valuesIter = _eepromValueXNavigator.Select("./ns:Value", _namespaceManager);
             foreach (XPathNavigator valueNavigator in valuesIter)
@@ -402,9 +403,8 @@ namespace TalbeNia.Communicator
                         numericData = CalibrateValue(valueNavigator, numericData);
                         string calibratedData = numericData.ToString();
                         // Dictionary.Add throws if two values in the EEPROMDataFormat resolve to
-                        // the same name. The table is cleared only after the event has been
-                        // raised, so a throw part-way leaves entries that will collide on the next
-                        // packet.
+                        // the same name. The table is cleared before each packet, so a throw
+                        // part-way leaves nothing for the next packet to collide with.
                         _eepromDataTable.Add(name, calibratedData);
                         break;
                     case "LIST":
@@ -1065,7 +1065,7 @@ namespace TalbeNia.Communicator
             foreach (XPathNavigator keyValueNavigator in keyIter)
             {
                 operation = keyValueNavigator.GetAttribute("Operation", "");
-                operand = double.Parse(keyValueNavigator.Value);
+                operand = double.Parse(keyValueNavigator.Value, System.Globalization.CultureInfo.InvariantCulture);
 
                 switch (operation.ToUpper())
                 {
@@ -1112,7 +1112,7 @@ namespace TalbeNia.Communicator
                 op = op.ToUpper();
 
                 operation = ifNavigator.GetAttribute("Operand", "");
-                operand = double.Parse(operation);
+                operand = double.Parse(operation, System.Globalization.CultureInfo.InvariantCulture);
 
                 switch (op)
                 {
@@ -1161,7 +1161,7 @@ namespace TalbeNia.Communicator
                 op = op.ToUpper();
 
                 operation = ifNavigator.GetAttribute("Operand", "");
-                operand = double.Parse(operation);
+                operand = double.Parse(operation, System.Globalization.CultureInfo.InvariantCulture);
 
                 switch (op)
                 {
@@ -1349,9 +1349,10 @@ namespace TalbeNia.Communicator
         {
             FileStream f = new FileStream(fileName, FileMode.Open, FileAccess.Read);
             byte[] result = new byte[f.Length];
-            // A single Read call is assumed to fill the whole buffer. The stream is not closed if
-            // decryption throws.
+            // A single Read call is assumed to fill the whole buffer. The stream is closed before
+            // decryption, which may throw.
             f.Read(result, 0, result.Length);
+            f.Close();
 
             string contentString = Encoding.UTF8.GetString(result);
                         

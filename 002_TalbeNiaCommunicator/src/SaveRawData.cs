@@ -21,6 +21,12 @@ namespace TalbeNia.Communicator
 
         private bool _waitforCreateFile;
 
+        /// <summary>
+        /// Held while a packet is written and while the timer swaps the file, which it does on a
+        /// pool thread.
+        /// </summary>
+        private readonly object _fileLock = new object();
+
         private string _filePath;
 
         private string _modelKey;
@@ -70,12 +76,17 @@ namespace TalbeNia.Communicator
         /// <param name="e"></param>
         private void _saveFileTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
-            // Raised while the file is swapped so SavePacket drops packets instead of writing to a
-            // closed or null writer.
-            _waitforCreateFile = true;
-            CloseFile();
-            CreateFile(_filePath + "\\" + IOPath.GenerateFileName(_backupInfo.ModelName, "dvr", _countFile.ToString(), true));
-            _waitforCreateFile = false;
+            lock (_fileLock)
+            {
+                // A tick that was already under way when Dispose stopped the timer opens no file.
+                if (_saveFileTimer == null) return;
+
+                // Stays raised while no new file could be opened, so SavePacket drops packets
+                // instead of writing to a closed or null writer; the next tick tries again.
+                _waitforCreateFile = true;
+                CloseFile();
+                _waitforCreateFile = !CreateFile(_filePath + "\\" + IOPath.GenerateFileName(_backupInfo.ModelName, "dvr", _countFile.ToString(), true));
+            }
         }
 
         /// <summary>
@@ -168,8 +179,11 @@ namespace TalbeNia.Communicator
         /// </summary>
         public void Dispose()
         {
-            this.CloseFile();
-            this.DisposeTimer();
+            lock (_fileLock)
+            {
+                this.DisposeTimer();
+                this.CloseFile();
+            }
         }
 
         /// <summary>
@@ -179,24 +193,27 @@ namespace TalbeNia.Communicator
         /// <param name="e"></param>
         public void SavePacket(string packetSeparate, BytesReceiveEventArgs e)
         {
-            if (!_waitforCreateFile)
+            lock (_fileLock)
             {
-                // Whole days since the backup started, e.g. started Monday, packet on Wednesday
-                // gives 2, written as "02".
-                int day = (e.TimeStamp.Date - _startTime.Date).Days;
+                if (!_waitforCreateFile)
+                {
+                    // Whole days since the backup started, e.g. started Monday, packet on Wednesday
+                    // gives 2, written as "02".
+                    int day = (e.TimeStamp.Date - _startTime.Date).Days;
 
-                string tempString = packetSeparate + string.Format("{0,2:D2}", day) + ":" + e.TimeStamp.ToString("HH:mm:ss.ff") + "/";
-                // tempString is used as a format string, so a brace in packetSeparate would throw
-                // here.
-                string recordTime = string.Format(tempString);
+                    string tempString = packetSeparate + string.Format("{0,2:D2}", day) + ":" + e.TimeStamp.ToString("HH:mm:ss.ff") + "/";
+                    // tempString is used as a format string, so a brace in packetSeparate would throw
+                    // here.
+                    string recordTime = string.Format(tempString);
 
-                // Bytes are joined with a tab before encryption.
-                string assciiChar = ByteUtility.ToString(e.Data, e.Data.Length, "\t");
+                    // Bytes are joined with a tab before encryption.
+                    string assciiChar = ByteUtility.ToString(e.Data, e.Data.Length, "\t");
 
-                string cryptString = CryptoAES.Encrypt(assciiChar, "<encryption-key>");
+                    string cryptString = CryptoAES.Encrypt(assciiChar, "<encryption-key>");
 
-                _streamWriter.WriteLine(recordTime + cryptString);
-                _streamWriter.Flush();
+                    _streamWriter.WriteLine(recordTime + cryptString);
+                    _streamWriter.Flush();
+                }
             }
         }
         /// <summary>
@@ -218,6 +235,8 @@ namespace TalbeNia.Communicator
             }
             catch (Exception )
             {
+                // CreateFile reports a file without its header as not created.
+                throw;
             }
         }
     }

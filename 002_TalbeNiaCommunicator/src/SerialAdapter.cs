@@ -99,6 +99,8 @@ namespace TalbeNia.Communicator
                     // Blocks until at least one byte arrives; the count may be anywhere from 1 to
                     // the buffer length.
                     int bytesToRead = _serialDevice.Read(_receiveBuffer, 0, _receiveBuffer.Length);
+                    // A read that returns nothing comes from a device that is gone, as an error does.
+                    if (bytesToRead == 0) break;
                     read_start_time = DateTime.Now.Ticks - read_start_time;
                     // A copy is sent because _receiveBuffer is reused by the next read before this
                     // report is handled.
@@ -106,6 +108,9 @@ namespace TalbeNia.Communicator
                 }
                 catch (Exception)
                 {
+                    // A read error while the port still reports open (a device unplugged) ends
+                    // reception instead of failing again at once for ever.
+                    break;
                 }
             }
         }

@@ -66,11 +66,12 @@ namespace TalbeNia.Communicator
         }
 
         /// <summary>
-        /// Calling this twice without StopBackup subscribes the handlers twice and abandons the
-        /// earlier writer unclosed.
+        /// A backup already running is stopped first, so its writer is closed and the handlers
+        /// are subscribed once.
         /// </summary>
         public void StartBackup(BackupInfo info)
         {
+            StopBackup();
             this._saveRawData = new SaveRawData(info);
             this._saveRawData.Initialize();
             

@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using TalbeNia.Communicator;
 using TalbeNia.Shared;
 using Xunit;
@@ -10,14 +13,15 @@ namespace TalbeNia.Tests
 {
     public class CommunicatorTests
     {
-        private static List<DataEntity> Replay(string path, List<DateTime> timeStamps = null)
+        private static List<DataEntity> Replay(string path, List<DateTime> timeStamps = null, string protocolPath = null, List<byte[]> conflicts = null)
         {
             App.Start();
             List<DataEntity> entities = new List<DataEntity>();
             bool finished = false;
             FileCommunicator communicator = new FileCommunicator(path, 16, UserInfo.Guest);
-            communicator.Initialize(TestData.ProtocolPath);
+            communicator.Initialize(protocolPath ?? TestData.ProtocolPath);
             communicator.EntityReceived += (s, e) => { lock (entities) entities.Add(e.DataEntity); };
+            communicator.DuplicateAddrPacketReceived += (s, e) => { if (conflicts != null) conflicts.Add(e.Packet); };
             communicator.RecordTimeStampReceived += (s, e) => { if (timeStamps != null) lock (timeStamps) timeStamps.Add(e.DateTime); };
             communicator.ReplayFinished += (s, e) => finished = true;
             Assert.True(communicator.Open());
@@ -61,20 +65,110 @@ namespace TalbeNia.Tests
         }
 
         [Fact]
-        public void FrameWithBadChecksumGivesNoEntity()
+        public void FrameWithBadChecksumGivesNoEntityAndAnAddressConflictFirstOnTheBusIsReported()
         {
             byte[] broken = TestData.IndoorFrame(0x07);
             broken[12] ^= 0xFF;
+            // 32 SA DA D0 D1 CS 34, CS = XOR of SA..D1.
+            byte[] conflict = { 0x32, 0x05, 0xC8, 0x20, 0x01, 0x05 ^ 0xC8 ^ 0x20 ^ 0x01, 0x34 };
             string path = TestData.WritePlainRecording(TestData.NewFolder(), "VRF_S", DateTime.Today.AddHours(9), new[]
             {
-                new KeyValuePair<TimeSpan, byte[]>(TimeSpan.Zero, broken),
+                new KeyValuePair<TimeSpan, byte[]>(TimeSpan.Zero, conflict),
+                new KeyValuePair<TimeSpan, byte[]>(TimeSpan.FromSeconds(0.05), broken),
                 new KeyValuePair<TimeSpan, byte[]>(TimeSpan.FromSeconds(0.1), TestData.IndoorFrame(0x05)),
             });
+            List<byte[]> conflicts = new List<byte[]>();
 
-            List<DataEntity> entities = Replay(path);
+            List<DataEntity> entities = Replay(path, conflicts: conflicts);
 
             Assert.DoesNotContain(entities, e => e.SenderAddress == 0x07);
             Assert.Contains(entities, e => e.SenderAddress == 0x05 && e.ID == "CK0003");
+            Assert.Equal(new[] { conflict }, conflicts);
+        }
+
+        [Fact]
+        public void FractionalCalibrationReadsTheSameUnderACultureWithADecimalComma()
+        {
+            string protocol = Path.Combine(TestData.NewFolder(), "VRF.ptc");
+            File.WriteAllText(protocol, File.ReadAllText(TestData.ProtocolPath)
+                .Replace("<Calibrate Operation=\"DIV\">2</Calibrate>", "<Calibrate Operation=\"MUL\">0.5</Calibrate>"));
+            string path = TestData.WritePlainRecording(TestData.NewFolder(), "VRF_S", DateTime.Today.AddHours(9), new[]
+            {
+                new KeyValuePair<TimeSpan, byte[]>(TimeSpan.Zero, TestData.IndoorFrame()),
+            });
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal(24.5, ValueOf(Replay(path, protocolPath: protocol), "IT01"));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
+        public void BufferReadsAtAnOffsetOnlyWhatIsStored()
+        {
+            DataBuffer buffer = new DataBuffer(16);
+            for (int i = 1; i <= 10; i++) buffer.Write((byte)i);
+            buffer.Clear();
+            buffer.Write(7);
+            buffer.Write(8);
+
+            Assert.Equal(new byte[] { 8 }, buffer.Read(1, 1));
+            Assert.Throws<ApplicationException>(() => buffer.Read(1, 3));
+        }
+
+        [Fact]
+        public void TokenizerInitializedAgainForgetsTheEarlierAdapterAndItsTimeout()
+        {
+            App.Start();
+            string path = TestData.WritePlainRecording(TestData.NewFolder(), "VRF_S", DateTime.Today.AddHours(9), new[]
+            {
+                new KeyValuePair<TimeSpan, byte[]>(TimeSpan.Zero, TestData.IndoorFrame()),
+            });
+            FileAdapter earlier = new FileAdapter(path, 16);
+            bool finished = false, received = false, timedOut = false;
+            earlier.ReplayFinished += (s, e) => finished = true;
+            PacketTokenizer tokenizer = new PacketTokenizer(70);
+            tokenizer.PacketReceived += (s, e) => received = true;
+            tokenizer.ErrorHistoryBackupRun += (s, e) => timedOut = true;
+            tokenizer.Initialize(earlier);
+            tokenizer.CreateTimer(0, 0, 1);
+
+            tokenizer.Initialize(new FileAdapter(path, 16));
+            Assert.True(earlier.Open());
+            earlier.RunState = true;
+            Assert.True(TestData.WaitUntil(() => finished));
+            TestData.WaitUntil(() => false, 1500);
+
+            Assert.False(received);
+            Assert.False(timedOut);
+        }
+
+        [Fact]
+        public void SerialAdapterStopsReadingWhenTheLinkFails()
+        {
+            App.Start();
+            SerialAdapter adapter = new SerialAdapter(9600, Units.Port);
+            BackgroundWorker reader = (BackgroundWorker)App.Field(adapter, "_backgroundWorker");
+            bool received = false;
+            adapter.DataReceived += (s, e) => received = true;
+            try
+            {
+                using (new Units())
+                {
+                    Assert.True(adapter.Open());
+                    Assert.True(TestData.WaitUntil(() => received));
+                }
+                Assert.True(TestData.WaitUntil(() => !reader.IsBusy, 3000));
+            }
+            finally
+            {
+                adapter.Close();
+            }
         }
 
         [Fact]
@@ -106,6 +200,44 @@ namespace TalbeNia.Tests
             Assert.True(TestData.WaitUntil(() => replayed != null));
             Assert.Equal(TestData.IndoorFrame(), replayed);
             Assert.Equal(sent.ToString("HH:mm:ss.ff"), adapter.StartTime.ToString("HH:mm:ss.ff"));
+        }
+
+        [Fact]
+        public void RecordingRollsOverWithoutLosingPacketsAndOutlastsAFolderThatIsGone()
+        {
+            App.Start();
+            string folder = TestData.NewFolder();
+            BackupInfo info = new BackupInfo();
+            info.BackupDirectory = folder;
+            info.ModelName = "VRF Standard";
+            info.ModelKey = "VRF_S";
+            SaveRawData recorder = new SaveRawData(info);
+            recorder.Initialize();
+            recorder.CreateTimer(0, 0, 1);
+            Func<int, int> save = milliseconds =>
+            {
+                int count = 0;
+                for (DateTime end = DateTime.Now.AddMilliseconds(milliseconds); DateTime.Now < end; count++)
+                {
+                    recorder.SavePacket("RCV/", new BytesReceiveEventArgs(TestData.IndoorFrame(), DateTime.Now));
+                }
+                return count;
+            };
+            Func<string[]> files = () => Directory.GetFiles(folder, "*.dvr", SearchOption.AllDirectories);
+
+            int sent = save(2500);
+            Assert.True(files().Length >= 3);
+            Assert.Equal(sent, files().Sum(f => File.ReadAllLines(f).Count(l => l.StartsWith("RCV/"))));
+
+            // While no file can be opened the packets are dropped; the next tick opens one again.
+            string recordFolder = Path.GetDirectoryName(files()[0]);
+            Directory.Delete(recordFolder, true);
+            save(1500);
+            Directory.CreateDirectory(recordFolder);
+            Assert.True(TestData.WaitUntil(() => files().Length == 1));
+            save(10);
+            recorder.Dispose();
+            Assert.Contains(File.ReadAllLines(files().Single()), l => l.StartsWith("RCV/"));
         }
     }
 }
