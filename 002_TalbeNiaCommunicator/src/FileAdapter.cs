@@ -92,7 +92,7 @@ namespace TalbeNia.Communicator
             this._filePath = filePath;
             this._fileReader = null;
             // The constructor reads the file three times through Initialize, so the file must
-            // exist and contain at least one "RCV" line or the encryption check never ends.
+            // exist.
             this._targetCursur = -1;                      
             this._replaySpeed = speed;
             this._filePoint = 0;
@@ -231,6 +231,7 @@ namespace TalbeNia.Communicator
                     if (startFind && modelFind)
                         break;
                 }
+                streamReader.Close();
                 // MakeDateTime returns default(DateTime) if either part was not found or does not
                 // match its pattern.
                 _startTime = MakeDateTime(textStart, textTime);
@@ -263,7 +264,7 @@ namespace TalbeNia.Communicator
             }
 
             // Only the last 250 bytes are scanned, so the last line must be short enough to fit;
-            // the first complete "RCV/" line found there becomes the end time.
+            // the last complete "RCV/" line found there becomes the end time.
             using (StreamReader streamReader = new StreamReader(this._filePath))
             {
                 // 종료파일의 시간을 읽기 위해 파일 맨 끝부분으로 이동하고 해당 줄을 가져온다.
@@ -289,7 +290,6 @@ namespace TalbeNia.Communicator
                         if (Regex.IsMatch(lineSplit[1], pattern))
                         {
                             endTime = lineSplit[1];
-                            break;
                         }
                     }
                 }
@@ -309,6 +309,8 @@ namespace TalbeNia.Communicator
         {
             long position = -1;
             long readCount = 0;
+            // The start of the line found; the current point when the search fails.
+            long linePosition = _filePoint;
             Debug.WriteLine("SearchTimeInput   :   " + findTime.ToString("o"));
             
             try
@@ -329,9 +331,11 @@ namespace TalbeNia.Communicator
 
                     // Binary search over byte offsets, starting at the middle of the file; each
                     // probe reads forward in 100-byte blocks until "RCV" appears within its first
-                    // 80 characters.
+                    // 80 characters. It ends at a line within 500 ms of the target, or at the
+                    // nearest line when the range can no longer be halved (a target in a gap
+                    // between lines, or before the first or after the last).
                     position = (indexPosition - lowPosition) / 2;
-                    while (!resultFind)
+                    while (!resultFind && indexPosition - lowPosition > 1)
                     {
                         readCount = 0;
                         fileStream.Seek(position, SeekOrigin.Begin);
@@ -341,11 +345,13 @@ namespace TalbeNia.Communicator
                         do
                         {
                             readLength = fileStream.Read(readDataBuffer, 0, readDataBuffer.Length);
-                            txtResult = Encoding.UTF8.GetString(readDataBuffer);
+                            txtResult = Encoding.UTF8.GetString(readDataBuffer, 0, readLength);
                             readCount = txtResult.IndexOf("RCV");
-                        } while (readCount == -1 || readCount >= 80);
+                        } while (readLength > 0 && (readCount == -1 || readCount >= 80));
 
-                        DateTime lineTime = this.GetLineTime(txtResult);
+                        // A probe with no line after it lies beyond the target.
+                        DateTime lineTime = readLength > 0 ? this.GetLineTime(txtResult) : DateTime.MaxValue;
+                        if (readLength > 0) linePosition = fileStream.Position - readLength + readCount;
 
                         // A probe within 500 ms of the target stops the search; otherwise the half
                         // holding the target is kept.
@@ -376,9 +382,8 @@ namespace TalbeNia.Communicator
             catch (Exception)
             {
             }
-            // Subtracting the "RCV" index moves back toward the start of that line, assuming one
-            // byte per character.
-            return position - readCount;
+            // The "RCV" index counts from the block it was found in, one byte per character.
+            return linePosition;
         }
         public DateTime GetLineTime(string lineTime)
         {
@@ -484,7 +489,7 @@ namespace TalbeNia.Communicator
         private bool ReadFile()
         {
             String testPacket = String.Empty;
-            while (!RunState)
+            while (!RunState && !_backgroundWorker.CancellationPending)
             {
                 Thread.Sleep(100);
             }
@@ -492,11 +497,11 @@ namespace TalbeNia.Communicator
             if (_movingOccurred)
             {
                 // The jump is handled here on the worker thread before reading, so the next line
-                // comes from the found position.
+                // comes from the found position; a jump asked for meanwhile is taken next.
+                _movingOccurred = false;
                 _filePoint = SearchTimeInFile(_movingPoint);
                 _previousTimeStamp = _movingPoint;
             }
-            _movingOccurred = false;
 
             try
             {
@@ -649,6 +654,8 @@ namespace TalbeNia.Communicator
             while (true)
             {
                 string line = streamReader.ReadLine();
+                // A file with no "RCV" line is read as plain.
+                if (line == null) break;
                 // Whether the file is encrypted is decided from the first "RCV" line: a packet
                 // that fails the plain-text check means encrypted.
                 int tempNumber = line.IndexOf("RCV");

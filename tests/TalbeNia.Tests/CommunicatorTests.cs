@@ -203,6 +203,36 @@ namespace TalbeNia.Tests
         }
 
         [Fact]
+        public void JumpIntoAGapBeforeTheFirstFrameOrPastTheLastResumesAtTheNearestFrame()
+        {
+            App.Start();
+            DateTime start = DateTime.Today.AddHours(10);
+            string folder = TestData.NewFolder();
+            string path = TestData.WritePlainRecording(folder, "VRF_S", start, new[] { 0, 1, 2, 10, 11, 12 }
+                .Select(s => new KeyValuePair<TimeSpan, byte[]>(TimeSpan.FromSeconds(s), TestData.IndoorFrame())).ToList());
+            Func<int, List<int>> jump = seconds =>
+            {
+                List<int> times = new List<int>();
+                bool finished = false;
+                FileAdapter adapter = new FileAdapter(path, 16);
+                adapter.RecordTimeStampReceived += (s, e) => times.Add((int)(e.DateTime - start).TotalSeconds);
+                adapter.ReplayFinished += (s, e) => finished = true;
+                Assert.True(adapter.Open());
+                adapter.Move(start.AddSeconds(seconds), false);
+                adapter.RunState = true;
+                Assert.True(TestData.WaitUntil(() => finished));
+                TestData.WaitUntil(() => false, 200);
+                return times;
+            };
+
+            Assert.Equal(new[] { 10, 11, 12 }, jump(6));
+            Assert.Equal(new[] { 0, 1, 2, 10, 11, 12 }, jump(-5));
+            Assert.Equal(new[] { 12 }, jump(60));
+            // A log with no frame yet, as a backup stopped at once leaves it.
+            new FileAdapter(TestData.WritePlainRecording(TestData.NewFolder(), "VRF_S", start, new KeyValuePair<TimeSpan, byte[]>[0]), 1);
+        }
+
+        [Fact]
         public void RecordingRollsOverWithoutLosingPacketsAndOutlastsAFolderThatIsGone()
         {
             App.Start();
