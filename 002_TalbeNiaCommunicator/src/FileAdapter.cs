@@ -349,7 +349,8 @@ namespace TalbeNia.Communicator
                             readCount = txtResult.IndexOf("RCV");
                         } while (readLength > 0 && (readCount == -1 || readCount >= 80));
 
-                        // A probe with no line after it lies beyond the target.
+                        // A probe with no line after it lies beyond the target. A line starts at its
+                        // "RCV", counted in the block it was found in, one byte per character.
                         DateTime lineTime = readLength > 0 ? this.GetLineTime(txtResult) : DateTime.MaxValue;
                         if (readLength > 0) linePosition = fileStream.Position - readLength + readCount;
 
@@ -382,7 +383,6 @@ namespace TalbeNia.Communicator
             catch (Exception)
             {
             }
-            // The "RCV" index counts from the block it was found in, one byte per character.
             return linePosition;
         }
         public DateTime GetLineTime(string lineTime)
