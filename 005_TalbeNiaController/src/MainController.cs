@@ -228,18 +228,19 @@ namespace TalbeNia.Controller
 
 
                 TabControl _thisTabUI = null;
-                // The first image gadget creates the TabControl. Later ones assume control 0 is
-                // that TabControl, so mixing table and image gadgets in one frame makes the cast
-                // null.
-                if ((paneUI.Control as UltraPanel).ClientArea.Controls.Count == 0)
+                // The first image gadget creates the TabControl, and later ones find it beside any
+                // table gadgets of the same frame. It fills the panel, so it comes first in the
+                // panel's order and the tables docked at its sides keep their place.
+                if (!(paneUI.Control as UltraPanel).ClientArea.Controls.OfType<TabControl>().Any())
                 {
                     _thisTabUI = new TabControl();
                     _thisTabUI.Dock = DockStyle.Fill;
                     (paneUI.Control as UltraPanel).ClientArea.Controls.Add(_thisTabUI);
+                    _thisTabUI.BringToFront();
                 }
                 else
                 {
-                    _thisTabUI = (paneUI.Control as UltraPanel).ClientArea.Controls[0] as TabControl;
+                    _thisTabUI = (paneUI.Control as UltraPanel).ClientArea.Controls.OfType<TabControl>().First();
                 }
 
                 

@@ -1,7 +1,13 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Infragistics.Win.Misc;
+using TalbeNia.Controller;
 using TalbeNia.Shared;
 using TalbeNia.Shared.Gadget;
+using TalbeNia.View;
 using Xunit;
 
 namespace TalbeNia.Tests
@@ -61,6 +67,40 @@ namespace TalbeNia.Tests
             summary.UpdateDataEntity(Entity(5, "#IndoorUnit", 2.0));
             Assert.Equal("2", count.Value.ToString());
             Assert.True(redrawn);
+        }
+
+        [Fact]
+        public void AFrameWithATableBeforeAnImageShowsTheTableAndTheImageOnATab()
+        {
+            App.Start();
+            // The shipped rule, its system frame given the outdoor table before its image.
+            string shipped = File.ReadAllText(TestData.DisplayPath);
+            int start = shipped.IndexOf("<TableGadget Layout=\"Top\">");
+            string table = shipped.Substring(start, shipped.IndexOf("</TableGadget>", start) + "</TableGadget>".Length - start);
+            string rule = Path.Combine(TestData.NewFolder(), "mixed.dsp");
+            File.WriteAllText(rule, shipped.Replace("<ImageGadget>", table + "<ImageGadget>"));
+
+            // The main window builds the frame's pane and its gadgets as the display service has it.
+            MethodInfo createFrame = typeof(MainController).GetMethod("CreateGadgetFrame", BindingFlags.NonPublic | BindingFlags.Instance);
+            DisplayRuleParser parser = new DisplayRuleParser();
+            parser.GadgetFrameCreated += (s, e) => { if (e.Content.ID == "SystemFrame") createFrame.Invoke(App.Controller, new object[] { e.Content }); };
+            parser.GadgetCreated += (s, e) => e.Content.ParentFrame.ChildGadgets.Add(e.Content);
+            App.Frame.Initialize();
+            try
+            {
+                Assert.True(parser.Parse(rule));
+
+                Panel area = ((UltraPanel)App.Frame._ultraDockManager.ControlPanes["SystemFrame"].Control).ClientArea;
+                TableGadgetUI tableUI = area.Controls.OfType<TableGadgetUI>().Single();
+                TabControl tabs = area.Controls.OfType<TabControl>().Single();
+                Assert.Equal(new[] { "System summary" }, tabs.TabPages.Cast<TabPage>().Select(page => page.Text));
+                Assert.Equal(DockStyle.Top, tableUI.Dock);
+                Assert.False(tabs.Bounds.IntersectsWith(tableUI.Bounds));
+            }
+            finally
+            {
+                App.Frame.Initialize();
+            }
         }
     }
 }
