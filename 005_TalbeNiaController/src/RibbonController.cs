@@ -1129,7 +1129,8 @@ namespace TalbeNia.Controller
 
         /// <summary>
         /// Validates project and port, opens the port, then switches the ribbon to connected state.
-        /// Returns false after showing a warning on any failure.
+        /// A port that is not present gives way to the one GetValidPort finds. Returns false after
+        /// showing a warning on any failure.
         /// </summary>
         private bool ConnectWork(int port, string projectKey)
         {
@@ -1140,7 +1141,7 @@ namespace TalbeNia.Controller
                                 MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return false;
             }
-            else if (GetValidPort(port) == 0)
+            else if ((port = GetValidPort(port)) == 0)
             {
                 MessageBox.Show(LocalText.GetInstance().GetAppText("MainMenu_MsgInvalidPort"),
                                 LocalText.GetInstance().GetAppText("Idiom_SerialPort"),

@@ -128,6 +128,25 @@ namespace TalbeNia.Tests
         }
 
         [Fact]
+        public void AMissingPortFallsBackToTheFirstListedPort()
+        {
+            using (new Units())
+            {
+                // The stand-in's port listed as ttyACM too, which sorts before every ttyS name.
+                WithPortLink("ttyACM" + Units.Port, () =>
+                {
+                    App.Start();
+                    App.DropDown("Open Project");
+                    App.Click("VRF_S");
+                    ServiceManager.ConfigService.SelectedPort = Units.FreePort(1);
+                    App.Answering(DialogResult.Yes, () => App.Click("Connect"));
+                    Assert.Equal(CommunicationStatus.Connected, ServiceManager.CommunicationService.Status);
+                    Disconnect();
+                });
+            }
+        }
+
+        [Fact]
         public void SavedLayoutComesBackWhenTheFramesAreBuiltAndDefaultDisplayResetsIt()
         {
             using (new Units())
