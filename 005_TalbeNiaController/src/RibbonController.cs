@@ -405,8 +405,12 @@ namespace TalbeNia.Controller
             // 다른 프로젝트의 프로젝트가 선택 되어 있으면 ...
             if (ServiceManager.CurrentProject != SelectedProject)
             {
+                // The project going idle clears the selection (MainController), so the selected
+                // project is kept and selected again.
+                Project selectedProject = SelectedProject;
                 // 이전 프로젝트의 종속적인 객체(Config, Protocol, Simulator)들의 생성을 해제한다..
                 ServiceManager.CurrentProject = null;
+                SelectedProject = selectedProject;
                 // 진행하고 있는 프로젝트를 바꾼다...
                 ServiceManager.CurrentProject = SelectedProject;
             }
@@ -456,10 +460,9 @@ namespace TalbeNia.Controller
                 }
             }
             // Replay 상태인 경우 ...
-            else
+            else if (SelectedProject != null)
             {
                 // Any status other than Connected, Disconnected or Closed is handled as replay.
-                // SelectedProject is used without a null check on this path.
                 if (DialogResult.Yes == MessageBox.Show(LocalText.GetInstance().GetAppText("MainMenu_MsgStartSerial") + "\n\n" + LocalText.GetInstance().GetAppText("Idiom_Port") +
                                                         " : COM " + ServiceManager.ConfigService.SelectedPort.ToString() + "\n" +
                                                     LocalText.GetInstance().GetAppText("Idiom_Model") + ": " + SelectedProject.RegionalName,
@@ -473,6 +476,13 @@ namespace TalbeNia.Controller
                     ConnectWork(ServiceManager.ConfigService.SelectedPort, SelectedProject.Key);
                 }
 
+            }
+            else
+            {
+                // A replay with no project selected: as when closed.
+                MessageBox.Show(LocalText.GetInstance().GetAppText("MainMenu_MsgSelectDevice"),
+                                LocalText.GetInstance().GetAppText("Idiom_Connect"),
+                                MessageBoxButtons.OK, MessageBoxIcon.Warning);
             }
         }
 

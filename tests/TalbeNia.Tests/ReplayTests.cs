@@ -249,6 +249,36 @@ namespace TalbeNia.Tests
         }
 
         [Fact]
+        public void ConnectFromAReplayAsksForAProjectOrConnectsWithTheChosenOne()
+        {
+            App.Start();
+            // As a start with no project saved.
+            App.Ribbon.SelectedProject = null;
+            using (new Units())
+            {
+                try
+                {
+                    OpenThroughDialog(Recording(60));
+                    Assert.Contains(App.Answering(DialogResult.Yes, () => App.Click("Connect")), t => t.Contains(Text("MainMenu_MsgSelectDevice")));
+
+                    // A chosen project other than the recording's is the one connected.
+                    App.DropDown("Open Project");
+                    App.Click("VRF_HR");
+                    OpenThroughDialog(Recording(60));
+                    ServiceManager.ConfigService.SelectedPort = Units.Port;
+                    App.Answering(DialogResult.Yes, () => App.Click("Connect"));
+                    Assert.Equal(CommunicationStatus.Connected, ServiceManager.CommunicationService.Status);
+                    Assert.Equal("VRF_HR", ServiceManager.CurrentProject.Key);
+                    MonitoringTests.Disconnect();
+                }
+                finally
+                {
+                    EndReplay();
+                }
+            }
+        }
+
+        [Fact]
         public void RecordingGivenOnTheCommandLineReplaysFromTheStart()
         {
             App.Start();
