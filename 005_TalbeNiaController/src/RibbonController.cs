@@ -472,8 +472,11 @@ namespace TalbeNia.Controller
                 {
                     // Replay is closed before the port is opened.
                     EndReplay();
-                    EnableBackupButton(true);
-                    ConnectWork(ServiceManager.ConfigService.SelectedPort, SelectedProject.Key);
+                    if (ConnectWork(ServiceManager.ConfigService.SelectedPort, SelectedProject.Key))
+                    {
+                        // Backup becomes available only after the port opened successfully.
+                        EnableBackupButton(true);
+                    }
                 }
 
             }
