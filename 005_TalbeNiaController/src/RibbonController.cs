@@ -503,17 +503,16 @@ namespace TalbeNia.Controller
         }
 
         /// <summary>
-        /// The replay tool states are applied before the open attempt, so they stay applied even
-        /// when Open fails.
+        /// The replay tool states are applied only when Open succeeds.
         /// </summary>
         public void StartReplay(string fileName)
         {
 
-            ApplyToolEnableCondition(ToolEnableCondition.EnableWhenReplay);
-            ApplyToolEnableCondition(ToolEnableCondition.DisableWhenReplay);
-
             if (ServiceManager.ReplayService.Open(fileName))
             {
+                ApplyToolEnableCondition(ToolEnableCondition.EnableWhenReplay);
+                ApplyToolEnableCondition(ToolEnableCondition.DisableWhenReplay);
+
                 // Replay Mode 진입
                 ((RibbonTab)_thisToolbarManager.Ribbon.Tabs["Replay"]).Visible = true;
                 _thisToolbarManager.Ribbon.SelectedTab = ((RibbonTab)_thisToolbarManager.Ribbon.Tabs["Replay"]);
