@@ -1226,7 +1226,7 @@ namespace TalbeNia.Controller
 
             // A project not inside a category popup has "Open Project" as its owner key. It then
             // has no category to check.
-            if (selectedMenu.Key != "Open Project")
+            if ((selectedMenu.Owner as PopupMenuTool).Key != "Open Project")
             {
                 PopupMenuTool parentMenu = selectedMenu.Owner as PopupMenuTool;
                 parentMenu.InitializeChecked(true);
