@@ -1624,8 +1624,8 @@ namespace TalbeNia.Controller
         #region Registry
         /// <summary>
         /// Loads RecentlyNN values into the front of the list, from the highest slot down, so
-        /// Recently01 ends up at the head. Missing files and duplicates are removed from the
-        /// registry.
+        /// Recently01 ends up at the head. The list is emptied first, so a reload reads the same
+        /// entries again. Missing files and duplicates are removed from the registry.
         /// </summary>
         public void GetRecentlyUsedRegistry(string keyName)
         {
@@ -1638,6 +1638,7 @@ namespace TalbeNia.Controller
                     // "max" must be stored as a DWORD, since the value is cast straight to int.
                     // When absent, the current _maxEntries is kept.
                     _maxEntries = (int)recRegKey.GetValue("max", _maxEntries);
+                    _recentlyUsedList.Clear();
 
                     // Example: max 3 reads Recently03, then 02, then 01, each added at the front,
                     // giving the order 01, 02, 03.
