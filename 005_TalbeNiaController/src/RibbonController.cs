@@ -682,7 +682,7 @@ namespace TalbeNia.Controller
 
         /// <summary>
         /// Adds the click handlers for the record and recent-list tools, shows them, and loads the
-        /// recent list from the registry. Each call adds the handlers again.
+        /// recent list from the registry. A later call replaces the handlers it added.
         /// </summary>
         public void ReformApplicationMenuByPermission()
         {
