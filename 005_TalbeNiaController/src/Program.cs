@@ -36,13 +36,13 @@ namespace TalbeNia.Controller
 
             MainController mainController;
             
-            // With two or more arguments no controller is made, so the window runs unwired. A
-            // single invalid recording file falls back to the normal start.
+            // The first argument is taken as a recording file; an invalid one falls back to the
+            // normal start.
             if (args.Length == 0)
             {
                 mainController = new MainController(mainFrame);
             }
-            else if (args.Length == 1)
+            else
             {
                 if (FileControl.ValidDVRFile(args[0]))
                     mainController = new MainController(mainFrame, args[0]);
