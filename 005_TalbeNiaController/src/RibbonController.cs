@@ -405,8 +405,12 @@ namespace TalbeNia.Controller
             // 다른 프로젝트의 프로젝트가 선택 되어 있으면 ...
             if (ServiceManager.CurrentProject != SelectedProject)
             {
+                // The project going idle clears the selection (MainController), so the selected
+                // project is kept and selected again.
+                Project selectedProject = SelectedProject;
                 // 이전 프로젝트의 종속적인 객체(Config, Protocol, Simulator)들의 생성을 해제한다..
                 ServiceManager.CurrentProject = null;
+                SelectedProject = selectedProject;
                 // 진행하고 있는 프로젝트를 바꾼다...
                 ServiceManager.CurrentProject = SelectedProject;
             }
@@ -456,10 +460,9 @@ namespace TalbeNia.Controller
                 }
             }
             // Replay 상태인 경우 ...
-            else
+            else if (SelectedProject != null)
             {
                 // Any status other than Connected, Disconnected or Closed is handled as replay.
-                // SelectedProject is used without a null check on this path.
                 if (DialogResult.Yes == MessageBox.Show(LocalText.GetInstance().GetAppText("MainMenu_MsgStartSerial") + "\n\n" + LocalText.GetInstance().GetAppText("Idiom_Port") +
                                                         " : COM " + ServiceManager.ConfigService.SelectedPort.ToString() + "\n" +
                                                     LocalText.GetInstance().GetAppText("Idiom_Model") + ": " + SelectedProject.RegionalName,
@@ -469,10 +472,20 @@ namespace TalbeNia.Controller
                 {
                     // Replay is closed before the port is opened.
                     EndReplay();
-                    EnableBackupButton(true);
-                    ConnectWork(ServiceManager.ConfigService.SelectedPort, SelectedProject.Key);
+                    if (ConnectWork(ServiceManager.ConfigService.SelectedPort, SelectedProject.Key))
+                    {
+                        // Backup becomes available only after the port opened successfully.
+                        EnableBackupButton(true);
+                    }
                 }
 
+            }
+            else
+            {
+                // A replay with no project selected: as when closed.
+                MessageBox.Show(LocalText.GetInstance().GetAppText("MainMenu_MsgSelectDevice"),
+                                LocalText.GetInstance().GetAppText("Idiom_Connect"),
+                                MessageBoxButtons.OK, MessageBoxIcon.Warning);
             }
         }
 
@@ -490,17 +503,16 @@ namespace TalbeNia.Controller
         }
 
         /// <summary>
-        /// The replay tool states are applied before the open attempt, so they stay applied even
-        /// when Open fails.
+        /// The replay tool states are applied only when Open succeeds.
         /// </summary>
         public void StartReplay(string fileName)
         {
 
-            ApplyToolEnableCondition(ToolEnableCondition.EnableWhenReplay);
-            ApplyToolEnableCondition(ToolEnableCondition.DisableWhenReplay);
-
             if (ServiceManager.ReplayService.Open(fileName))
             {
+                ApplyToolEnableCondition(ToolEnableCondition.EnableWhenReplay);
+                ApplyToolEnableCondition(ToolEnableCondition.DisableWhenReplay);
+
                 // Replay Mode 진입
                 ((RibbonTab)_thisToolbarManager.Ribbon.Tabs["Replay"]).Visible = true;
                 _thisToolbarManager.Ribbon.SelectedTab = ((RibbonTab)_thisToolbarManager.Ribbon.Tabs["Replay"]);
@@ -670,7 +682,7 @@ namespace TalbeNia.Controller
 
         /// <summary>
         /// Adds the click handlers for the record and recent-list tools, shows them, and loads the
-        /// recent list from the registry. Each call adds the handlers again.
+        /// recent list from the registry. A later call replaces the handlers it added.
         /// </summary>
         public void ReformApplicationMenuByPermission()
         {
@@ -1129,7 +1141,8 @@ namespace TalbeNia.Controller
 
         /// <summary>
         /// Validates project and port, opens the port, then switches the ribbon to connected state.
-        /// Returns false after showing a warning on any failure.
+        /// A port that is not present gives way to the one GetValidPort finds. Returns false after
+        /// showing a warning on any failure.
         /// </summary>
         private bool ConnectWork(int port, string projectKey)
         {
@@ -1140,7 +1153,7 @@ namespace TalbeNia.Controller
                                 MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return false;
             }
-            else if (GetValidPort(port) == 0)
+            else if ((port = GetValidPort(port)) == 0)
             {
                 MessageBox.Show(LocalText.GetInstance().GetAppText("MainMenu_MsgInvalidPort"),
                                 LocalText.GetInstance().GetAppText("Idiom_SerialPort"),
@@ -1213,7 +1226,7 @@ namespace TalbeNia.Controller
 
             // A project not inside a category popup has "Open Project" as its owner key. It then
             // has no category to check.
-            if (selectedMenu.Key != "Open Project")
+            if ((selectedMenu.Owner as PopupMenuTool).Key != "Open Project")
             {
                 PopupMenuTool parentMenu = selectedMenu.Owner as PopupMenuTool;
                 parentMenu.InitializeChecked(true);
@@ -1611,8 +1624,8 @@ namespace TalbeNia.Controller
         #region Registry
         /// <summary>
         /// Loads RecentlyNN values into the front of the list, from the highest slot down, so
-        /// Recently01 ends up at the head. Missing files and duplicates are removed from the
-        /// registry.
+        /// Recently01 ends up at the head. The list is emptied first, so a reload reads the same
+        /// entries again. Missing files and duplicates are removed from the registry.
         /// </summary>
         public void GetRecentlyUsedRegistry(string keyName)
         {
@@ -1625,6 +1638,7 @@ namespace TalbeNia.Controller
                     // "max" must be stored as a DWORD, since the value is cast straight to int.
                     // When absent, the current _maxEntries is kept.
                     _maxEntries = (int)recRegKey.GetValue("max", _maxEntries);
+                    _recentlyUsedList.Clear();
 
                     // Example: max 3 reads Recently03, then 02, then 01, each added at the front,
                     // giving the order 01, 02, 03.
