@@ -762,13 +762,14 @@ namespace TalbeNia.View
         private void ProcessEEPROMRcvPacket(byte[] rcvPacket)
         {
             // The echo is compared against the pending 6 bytes. A match advances to the next
-            // packet; a mismatch resends the same packet without touching _retry, so repeated bad
-            // echoes never trigger the failure limit.
+            // packet and starts its retry count afresh; a mismatch resends the same packet without
+            // touching _retry, so repeated bad echoes never trigger the failure limit.
             byte[] tmp = GetReverseContent(rcvPacket);
             
             if (_writeData.Compare(tmp))
             {
                 _writeData.Clear();
+                _retry = 0;
                 _packetNum++;
                 // Writing is only marked as started on the first good echo. Until then SendPacket
                 // skips the user delay and completion or failure replies are ignored.
@@ -899,57 +900,63 @@ namespace TalbeNia.View
 
             _writeDataList.Clear();
             
-            StreamReader reader = new StreamReader(fileName);
-            string chars = "\t;";
-            char[] delimiterChars = chars.ToCharArray();
-            string[] words = null;
-
-            reader.BaseStream.Seek(0, SeekOrigin.Begin);
-
-            while (!reader.EndOfStream)
+            using (StreamReader reader = new StreamReader(fileName))
             {
-                string line = reader.ReadLine();
-                // Each line splits on tab or ';' into at most 4 fields: address, name, value and
-                // the rest. Lines before the first one whose address is 0 are skipped.
-                words = line.Split(delimiterChars, 4);
+                string chars = "\t;";
+                char[] delimiterChars = chars.ToCharArray();
+                string[] words = null;
 
-                int lastNum;
-                try
-                {
-                    lastNum = Convert.ToInt32(words[0]);
-                }
-                catch (Exception)
-                {
-                    lastNum = -1;
-                }
+                reader.BaseStream.Seek(0, SeekOrigin.Begin);
 
-                if (lastNum == 0)
+                while (!reader.EndOfStream)
                 {
-                    AddWriteDataList(words);
+                    string line = reader.ReadLine();
+                    // Each line splits on tab or ';' into at most 4 fields: address, name, value and
+                    // the rest. Lines before the first one whose address is 0 are skipped.
+                    words = line.Split(delimiterChars, 4);
 
-                    lastNum++;
-                    while (!reader.EndOfStream)
+                    int lastNum;
+                    try
                     {
-                        line = reader.ReadLine();
-                        words = line.Split(delimiterChars, 4);
+                        lastNum = Convert.ToInt32(words[0]);
+                    }
+                    catch (Exception)
+                    {
+                        lastNum = -1;
+                    }
 
-                        // After the first line with address 0, every following line must start
-                        // with an integer, and Convert throws on a blank or comment line. Gaps in
-                        // addresses are filled with empty zero-value entries, so list position
-                        // equals address; for example, after 3, a line with 6 inserts 4 and 5. A
-                        // repeated or lower address adds no filler and appends as is.
-                        int newNum = Convert.ToInt32(words[0]);
-                        if (lastNum != newNum)
-                        {
-                            for (int i = lastNum; i < newNum; i++)
-                            {
-                                WriteEEPROMData data = new WriteEEPROMData(i, string.Empty, 0x00);
-                                _writeDataList.Add(data);
-                            }
-                        }
-
+                    if (lastNum == 0)
+                    {
                         AddWriteDataList(words);
-                        lastNum = newNum + 1;
+
+                        lastNum++;
+                        while (!reader.EndOfStream)
+                        {
+                            line = reader.ReadLine();
+                            words = line.Split(delimiterChars, 4);
+
+                            // After the first line with address 0, a line that does not start with
+                            // an integer (a blank or comment line) is skipped. Gaps in addresses are
+                            // filled with empty zero-value entries, so list position equals address;
+                            // for example, after 3, a line with 6 inserts 4 and 5. A repeated or lower
+                            // address adds no filler and appends as is.
+                            int newNum;
+                            if (!int.TryParse(words[0], out newNum))
+                            {
+                                continue;
+                            }
+                            if (lastNum != newNum)
+                            {
+                                for (int i = lastNum; i < newNum; i++)
+                                {
+                                    WriteEEPROMData data = new WriteEEPROMData(i, string.Empty, 0x00);
+                                    _writeDataList.Add(data);
+                                }
+                            }
+
+                            AddWriteDataList(words);
+                            lastNum = newNum + 1;
+                        }
                     }
                 }
             }
@@ -973,11 +980,16 @@ namespace TalbeNia.View
         /// <summary>
         /// The last entry is overwritten with the two's complement of the low byte of all the
         /// others, so the whole table sums to 0 mod 256. Example: other values summing to 0x1F4
-        /// give low byte 0xF4, so the last value becomes 0x0C. An empty list throws here.
+        /// give low byte 0xF4, so the last value becomes 0x0C. An empty list is left empty.
         /// </summary>
         private void CalcCheckSumEEPROMData()
         {
             int CheckSum = 0;
+
+            if (_writeDataList.Count == 0)
+            {
+                return;
+            }
 
             for (int i = 0; i < _writeDataList.Count - 1; i++)
             {

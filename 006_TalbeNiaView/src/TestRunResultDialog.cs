@@ -12,9 +12,9 @@ namespace TalbeNia.View
         #region event
         private void TestRunResultDialog_FormClosing(object sender, FormClosingEventArgs e)
         {
-            // Any close except the owner's closing is turned into Hide, so the dialog and its grid
-            // can be reused.
-            if (e.CloseReason != CloseReason.FormOwnerClosing)
+            // A close by the user is turned into Hide, so the dialog and its grid can be reused; the
+            // program's own closing (application exit, shutdown) goes through.
+            if (e.CloseReason == CloseReason.UserClosing)
             {
                 e.Cancel = true;
                 this.Hide();

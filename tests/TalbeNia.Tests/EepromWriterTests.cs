@@ -70,6 +70,21 @@ namespace TalbeNia.Tests
             return ((RichTextBox)App.Field(view, "_richTextBox")).Text;
         }
 
+        /// <summary>
+        /// Opens the file as the user does, through Open File and its dialog.
+        /// </summary>
+        private static void OpenFile(EepromWriterView view, string path)
+        {
+            FileDialog dialog = (FileDialog)App.Field(view, "_openFileDialog");
+            App.WhileShown<Form>(form =>
+            {
+                if (form != App.Field(dialog, "form")) return false;
+                ((ComboBox)App.Field(dialog, "fileNameComboBox")).Text = path;
+                ((Button)App.Field(dialog, "openSaveButton")).PerformClick();
+                return true;
+            }, () => ((Button)App.Field(view, "_button_OpenFile")).PerformClick());
+        }
+
         [Fact]
         public void SampleOpenedAndWrittenTheUnitEchoesWhatItStoredAndReportsSuccess()
         {
@@ -79,14 +94,7 @@ namespace TalbeNia.Tests
             {
                 InWriter(view =>
                 {
-                    FileDialog dialog = (FileDialog)App.Field(view, "_openFileDialog");
-                    App.WhileShown<Form>(form =>
-                    {
-                        if (form != App.Field(dialog, "form")) return false;
-                        ((ComboBox)App.Field(dialog, "fileNameComboBox")).Text = SamplePath;
-                        ((Button)App.Field(dialog, "openSaveButton")).PerformClick();
-                        return true;
-                    }, () => ((Button)App.Field(view, "_button_OpenFile")).PerformClick());
+                    OpenFile(view, SamplePath);
                     ChooseUnitsPort(view);
 
                     texts = Connect(view);
@@ -131,6 +139,24 @@ namespace TalbeNia.Tests
 
                 IEnumerable<string> listed = ((ArrayList)App.Field(view, "_writeDataList")).Cast<WriteEEPROMData>().Select(d => d.Addr + "\t" + d.Name + "\t" + d.Value);
                 Assert.Equal(File.ReadAllLines(SamplePath).Skip(1), listed);
+            });
+        }
+
+        [Fact]
+        public void OpenedFileIsListedPastBlankAndCommentLinesAndWithoutAddressZeroListsNothing()
+        {
+            string folder = TestData.NewFolder();
+            string blanks = Path.Combine(folder, "blanks.txt");
+            File.WriteAllText(blanks, "Addr\tName\tValue\n0\tModel code\t18\n; the checksum follows\n1\tChecksum\t0\n\n");
+            string noZero = Path.Combine(folder, "nozero.txt");
+            File.WriteAllText(noZero, "Addr\tName\tValue\n1\tChecksum\t1\n");
+            InWriter(view =>
+            {
+                ListView list = (ListView)App.Field(view, "_listView");
+                OpenFile(view, blanks);
+                Assert.Equal(new[] { "18", "238" }, list.Items.Cast<ListViewItem>().Select(item => item.SubItems[4].Text));
+                OpenFile(view, noZero);
+                Assert.Empty(list.Items);
             });
         }
 
@@ -181,6 +207,8 @@ namespace TalbeNia.Tests
                         units.Signal("STOP");
                         try
                         {
+                            // The echoes already on their way come in first.
+                            TestData.WaitUntil(() => false, 500);
                             // The limit is 100 resends a second apart: start at it rather than wait.
                             typeof(EepromWriterView).GetField("_retry", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(view, 100);
                             TestData.WaitUntil(() => start.Text == Text("Idiom_Connect"), 10000);
@@ -194,6 +222,42 @@ namespace TalbeNia.Tests
             }
 
             Assert.Contains(texts, t => t.EndsWith(Text("DlgEEPROMWriter_MsgWritingFailed")));
+        }
+
+        [Fact]
+        public void EchoesLateNowAndThenDoNotAddUpToTheRetryLimit()
+        {
+            string path = Path.Combine(TestData.NewFolder(), "long.txt");
+            File.WriteAllLines(path, Enumerable.Range(0, 600).Select(i => i + "\tItem\t" + i % 256));
+            List<string> texts = null;
+            using (Units units = new Units())
+            {
+                InWriter(view =>
+                {
+                    OpenFile(view, path);
+                    ChooseUnitsPort(view);
+                    Button start = (Button)App.Field(view, "_button_Start");
+                    FieldInfo packet = typeof(EepromWriterView).GetField("_packetNum", BindingFlags.NonPublic | BindingFlags.Instance);
+                    texts = App.Answering(DialogResult.OK, () =>
+                    {
+                        start.PerformClick();
+                        Assert.True(TestData.WaitUntil(() => Log(view).Contains("RCV: 32 C8 F1 AE 01")));
+                        // As if 100 echoes had come late so far; then two more, each after a resend.
+                        typeof(EepromWriterView).GetField("_retry", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(view, 100);
+                        for (int late = 0; late < 2; late++)
+                        {
+                            int next = (int)packet.GetValue(view) + 2;
+                            Assert.True(TestData.WaitUntil(() => (int)packet.GetValue(view) >= next));
+                            units.Signal("STOP");
+                            TestData.WaitUntil(() => false, 1500);
+                            units.Signal("CONT");
+                        }
+                        TestData.WaitUntil(() => Log(view).Contains("EEPROM Writing") || start.Text == Text("Idiom_Connect"), 20000);
+                    });
+                });
+            }
+
+            Assert.Contains(texts, t => t.EndsWith(Text("DlgEEPROMWriter_MsgWritingSucceeded")));
         }
     }
 }

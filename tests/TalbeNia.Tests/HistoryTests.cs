@@ -164,6 +164,10 @@ namespace TalbeNia.Tests
                     dialog.Close();
                     Assert.False(dialog.Visible);
                     Assert.False(dialog.IsDisposed);
+                    // The program's own closing, on application exit or shutdown, is not held up.
+                    FormClosingEventArgs exit = new FormClosingEventArgs(CloseReason.ApplicationExitCall, false);
+                    typeof(Form).GetMethod("OnFormClosing", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(dialog, new object[] { exit });
+                    Assert.False(exit.Cancel);
                 }
                 finally
                 {
