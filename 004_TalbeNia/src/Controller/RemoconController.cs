@@ -506,7 +506,7 @@ namespace TalbeNia.Controller
                 // also the data ID of the entity registered for that cell.
                 item.SubItems[idx].Name = strNewSubItemArr[idx];
                 GadgetEntity entity = new GadgetEntity(new DisplayKEY(address, strNewSubItemArr[idx]));
-                entity.Name = _uiUnitList.Columns[1].Text;
+                entity.Name = _uiUnitList.Columns[idx].Text;
                 if(idx == 1)
                     entity.Type = GagetEntityDisplayStyle.Text; //Operation
                 else if(idx ==2)

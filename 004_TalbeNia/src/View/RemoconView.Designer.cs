@@ -433,7 +433,9 @@ namespace TalbeNia.View
 
         private void RemoteControllerUI_FormClosing(object sender, FormClosingEventArgs e)
         {
-            if (e.CloseReason != CloseReason.FormOwnerClosing)
+            // Closing by the user only hides the window, so it can be shown again; the program's
+            // own closing (application exit, shutdown) goes through.
+            if (e.CloseReason == CloseReason.UserClosing)
             {
                 e.Cancel = true;
 
